@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class RenderFrontThanNGUI : MonoBehaviour
+{
+    [SerializeField]
+    private int rQueue = 4000;
+
+    void Start()
+    {
+        if (null == GetComponent<Renderer>() || null == GetComponent<Renderer>().material)
+        { return; }
+
+        GetComponent<Renderer>().material.renderQueue = rQueue;
+
+        var trans = transform;
+        for (var i = 0; i < trans.childCount; i++)
+        {
+            trans.GetChild(i).gameObject.GetComponent<Renderer>().material.renderQueue = rQueue;
+        }
+    }
+}
