@@ -1,6 +1,5 @@
 using UnityEngine;
 using Assets.Scripts.Util;
-using Assets.Scripts.BehaviourEvent;
 using System.Collections.Generic;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Assets.Scripts.Loader;
 using Assets.Scripts.Util;
 using System.Collections;
 using System.Collections.Generic;

@@ -6,16 +6,9 @@ using UnityStandardAssets.ImageEffects;
 using System;
 using Kirnu;
 using System.Diagnostics;
-using SA.Android.Utilities;
-using SA.Common.Attributes;
 using SA.Common.Pattern;
-using SA.Common.Util;
-using SA.IOSNative.Social;
-using Prime31;
 using Assets.Scripts.Util;
 using Velrovo;
-using SA.Android.InAppProcessing;
-using SA.IOSNative.StoreKit;
 
 /// <summary>
 /// 인게임 매니저

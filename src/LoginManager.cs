@@ -1,4 +1,3 @@
-using TheNextFlow.UnityPlugins;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.Building;
 
 /// <summary>
 /// Central player for background music and sound effects. It owns one looping music source plus a
