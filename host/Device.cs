@@ -170,14 +170,20 @@ public static class Device
     }
 
     /// <summary>A finger drag on the map: the main camera moves by dy (negative = down), kept
-    /// within the touch camera's boundaries, then one frame runs.</summary>
+    /// within the touch camera's boundaries, then one frame runs. The finger holds the camera
+    /// through that frame and lifts at rest, so no glide (such as the follow-last-floor one, which
+    /// the game starts again near the bottom) carries on after it.</summary>
     public static void Scroll(float dy)
     {
         if (InGameManager._instance == null) throw new InvalidOperationException("no InGame scene");
         GameObject camera = InGameManager._instance.mainCameraObj;
+        MobileTouchCamera touchCamera = camera.GetComponent<MobileTouchCamera>();
         camera.transform.position = camera.transform.position + new Vector3(0f, dy, 0f);
-        camera.GetComponent<MobileTouchCamera>().ResetCameraBoundaries();
+        touchCamera.ResetCameraBoundaries();
+        touchCamera.enabled = false;
         Frame();
+        touchCamera.enabled = true;
+        touchCamera.cameraScrollVelocity = Vector3.zero;
     }
 
     /// <summary>The app goes to the background (true) or comes back (false).</summary>

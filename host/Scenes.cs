@@ -191,6 +191,7 @@ public static class Scenes
         tween.from = from;
         tween.to = to;
         tween.duration = 0.3f;
+        tween.enabled = false; // plays only when the game toggles the banner
         go.transform.localPosition = from;
         return tween;
     }
@@ -257,7 +258,7 @@ public static class Scenes
         gm.introUiRoot = Add<UIRoot>(introRootObj);
         gm.introPanelGroup = Child(introRootObj, "IntroPanel");
         GameObject title = Label(gm.introPanelGroup, "Title", "Idle Mining").gameObject;
-        gm.introCameraObj = Child(gm.introPanelGroup, "IntroCamera");
+        gm.introCameraObj = At(Child(gm.introPanelGroup, "IntroCamera"), 0f, -2f, -10f);
         Add<Camera>(gm.introCameraObj);
         Add<Blur>(gm.introCameraObj).iterations = 20;
         FollowCamera follow = Add<FollowCamera>(gm.introCameraObj);
@@ -703,11 +704,11 @@ public static class Scenes
         GameObject root = Off(Child(parent, "Setting"));
         SettingContainer setting = Add<SettingContainer>(root);
         Button(root, "BGMButton", setting, "OnClickBGM");
-        setting.bgmOnMark = Child(root, "BGMButton/On");
+        setting.bgmOnMark = Label(root, "BGMButton/On", "music on").gameObject;
         Button(root, "SFXButton", setting, "OnClickSFX");
-        setting.sfxOnMark = Child(root, "SFXButton/On");
+        setting.sfxOnMark = Label(root, "SFXButton/On", "effects on").gameObject;
         Button(root, "QualityButton", setting, "OnClickQuality");
-        setting.highQualityMark = Child(root, "QualityButton/On");
+        setting.highQualityMark = Label(root, "QualityButton/On", "high quality").gameObject;
         Button(root, "LanguageButton", setting, "OnClickLanguage");
         setting.languageTypeSelect = Off(Child(root, "LanguageSelect"));
         foreach (string language in System.Enum.GetNames(typeof(LanguageType)))
@@ -718,7 +719,9 @@ public static class Scenes
         Button(setting.languageTypeSelect, "CloseButton", setting, "OnCloseLanguageTypeSelect");
         Button(root, "GDPRButton", setting, "OnClickGDPR");
         setting.loginButton = Button(root, "LoginButton", setting, "OnClickLogin").gameObject;
+        Label(setting.loginButton, "Label", "Sign in");
         setting.logoutButton = Button(root, "LogoutButton", setting, "OnClickLogout").gameObject;
+        Label(setting.logoutButton, "Label", "Sign out");
         Button(root, "CloseButton", setting, "OnClickCloseSetting");
         return setting;
     }
@@ -806,7 +809,9 @@ public static class Scenes
         GameObject mound = At(Child(root, "StoneMount"), 6f, -4.5f);
         Collider(mound, "StoneMount", Vector3.one, Vector3.zero);
         Mesh(mound);
-        Add<HitMaterialEffect>(mound).speed = 10f;
+        HitMaterialEffect hit = Add<HitMaterialEffect>(mound);
+        hit.speed = 10f;
+        hit.effectColor = Color.red;
         ground.stoneMount = Add<StoneMountController>(mound);
         ground.stoneMount.hitEffect = Off(Effect(mound, "HitEffect", 0.5f));
         return root;
@@ -995,6 +1000,7 @@ public static class Scenes
         MoreGameContainer container = Add<MoreGameContainer>(root);
         container.moreGameItemContainerPrefab = Resources.Load("Prefabs/UI/MoreGameItemContainer") as GameObject;
         container.mainBGTexture = Add<UITexture>(root, "MainBG");
+        Label(root, "Title", "More games");
         container.closeButton = Button(root, "CloseButton", container, "OnClose").gameObject;
         Add<UIAnchor>(container.closeButton);
         container.closeBGTexture = Add<UITexture>(container.closeButton, "BG");
@@ -1020,6 +1026,7 @@ public static class Scenes
         GameObject root = new GameObject("MoreGameItem");
         MoreGameItemContainer item = Add<MoreGameItemContainer>(root);
         Button(root, "", item, "OnClickItem");
+        Label(root, "Label", "Game");
         item.backBGTexture = Add<UITexture>(root, "BackBG");
         item.ItemBGTexture = Add<UITexture>(root, "ItemBG");
         item.gotItButton = Child(root, "GotItButton");

@@ -120,9 +120,9 @@ public class DialogController : MonoBehaviour {
 		
 		//customize cancel button name
 		if(cancelButtonName != string.Empty){
-			cancelButton.transform.GetComponentInChildren<UILabel>().text = cancelButtonName;
+			cancelButton.transform.GetComponentInChildren<UILabel>(true).text = cancelButtonName;
 		}else{
-			cancelButton.transform.GetComponentInChildren<UILabel>().text = StringDatabase.GetString( "UI_DialogBox_Cancel" );
+			cancelButton.transform.GetComponentInChildren<UILabel>(true).text = StringDatabase.GetString( "UI_DialogBox_Cancel" );
 		}
 		
         // 겜종료에서만 more game 버튼이 보이고 나머지에선 숨김

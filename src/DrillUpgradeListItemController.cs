@@ -57,12 +57,13 @@ public class DrillUpgradeListItemController : MonoBehaviour
     }
 
     /// <summary>
-    /// The event bonus is a fraction of the cost, e.g. 1000 with 0.2 gives 1200.
+    /// The event bonus is a fraction of the cost, e.g. 1000 with 0.2 gives 1200 and with -0.3 gives
+    /// 700 (the cut goes through long, since a negative float cast straight to ulong gives 0 here).
     /// </summary>
     ulong GetUpgradeCost()
     {
         float eventAddPerb = InGameManager._instance.eventManager.GetUpgradeDrillAddPerb();
-        return data.upgradeCost + (ulong)(data.upgradeCost * eventAddPerb);
+        return data.upgradeCost + (ulong)(long)(data.upgradeCost * eventAddPerb);
     }
 
     /// <summary>

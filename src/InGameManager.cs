@@ -1118,15 +1118,15 @@ public class InGameManager : MonoBehaviour
 
                         // Drop the whole part that was just credited and keep only the fraction,
                         // so the same carry is not counted twice.
-                        if (remainMiningCountPerSec[i] > 1f)
+                        if (remainMiningCountPerSec[i] >= 1f)
                         {
                             remainMiningCountPerSec[i] -= (int)remainMiningCountPerSec[i];
                         }
 
-                        totalStoneCount += Common.mainUserInfo.stoneCounts[i];
-
                         oneTimeMiningCount += count;
                     }
+
+                    totalStoneCount += Common.mainUserInfo.stoneCounts[i];
 
                     // Refresh the list label for every stone, including ones with no rate, so
                     // counts changed elsewhere also show up.
@@ -2498,7 +2498,6 @@ public class InGameManager : MonoBehaviour
         {
             rewardAdsMsg = msg;
             isRewardAdsSuccess = false;
-            rewardVideoPrice = 0;
 
             StartCoroutine(AddRewardAds());
         }

@@ -76,7 +76,7 @@ public class UnitUpgradeListItemController : MonoBehaviour
     ulong GetUpgradeCost()
     {
         float eventAddPerb = InGameManager._instance.eventManager.GetUpgradeUnitAddPerb();
-        return unitData.upgradeCost + (ulong)(unitData.upgradeCost * eventAddPerb);
+        return unitData.upgradeCost + (ulong)(long)(unitData.upgradeCost * eventAddPerb);
     }
 
     public void OnClickListItem()

@@ -240,7 +240,7 @@ public class UnitUpgradeMenuController : MonoBehaviour
 		ulong overLevelCost = unitData.upgradeCost;
 		// Event bonus is added as a fraction of the base cost and truncated; for example a base of
 		// 1000 with a 0.2 bonus gives 1000 + 200 = 1200.
-		ulong upgradeCost = overLevelCost + (ulong)(overLevelCost * eventAddPerb);
+		ulong upgradeCost = overLevelCost + (ulong)(long)(overLevelCost * eventAddPerb);
 
 		unitInfoDialog.transform.Find( "ButtonAnchor/Grid/OnUpgradeButton/CoinLabel" ).GetComponent<UILabel>().color =
 			InGameManager._instance.eventManager.SetEventMark( null, GameEventType.UPGRADE_UNIT_PERB );

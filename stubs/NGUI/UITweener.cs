@@ -7,29 +7,15 @@ public abstract class UITweener : MonoBehaviour
 	public enum Style { Once, Loop, PingPong }
 
 	public Style style = Style.Once;
-	public float delay = 0f;
 	public float duration = 1f;
 	public bool ignoreTimeScale = true;
 
-	bool mStarted;
-	float mDelayLeft;
 	float mFactor;
 	float mDirection = 1f;
 
 	protected virtual void Update()
 	{
 		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-		if (!mStarted)
-		{
-			mStarted = true;
-			mDelayLeft = delay;
-		}
-		if (mDelayLeft > 0f)
-		{
-			mDelayLeft -= delta;
-			return;
-		}
-
 		mFactor += duration > 0f ? mDirection * delta / duration : mDirection;
 
 		if (style == Style.Loop)
@@ -60,19 +46,10 @@ public abstract class UITweener : MonoBehaviour
 		else Sample(mFactor, false);
 	}
 
-	protected virtual void OnDisable()
-	{
-		mStarted = false;
-	}
-
 	public void Play(bool forward)
 	{
 		mDirection = forward ? 1f : -1f;
-		if (!enabled)
-		{
-			enabled = true;
-			mStarted = false;
-		}
+		enabled = true;
 	}
 
 	public void PlayForward() { Play(true); }
@@ -82,7 +59,6 @@ public abstract class UITweener : MonoBehaviour
 	// Back to the start of the current direction (0 forward, 1 in reverse), applied at once.
 	public void ResetToBeginning()
 	{
-		mStarted = false;
 		mFactor = mDirection < 0f ? 1f : 0f;
 		Sample(mFactor, false);
 	}

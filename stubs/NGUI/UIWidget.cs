@@ -4,16 +4,13 @@ using UnityEngine;
 public abstract class UIRect : MonoBehaviour
 {
 	public Transform cachedTransform { get { return transform; } }
-	public GameObject cachedGameObject { get { return gameObject; } }
 }
 
 public class UIWidget : UIRect
 {
 	Color mColor = Color.white;
-	public int depth;
 
 	public Color color { get { return mColor; } set { mColor = value; } }
-	public float alpha { get { return mColor.a; } set { mColor.a = value; } }
 }
 
 public abstract class UIWidgetContainer : MonoBehaviour

@@ -103,6 +103,7 @@ public class UM_GameServiceManager : SA.Common.Pattern.Singleton<UM_GameServiceM
         long best;
         if (!leaderboardScores.TryGetValue(leaderboardId, out best) || score > best)
             leaderboardScores[leaderboardId] = score;
+        Debug.Log("UM_GameServiceManager: score " + leaderboardId + " " + score);
     }
 
     public void ReportAchievement(string achievementId, long value)

@@ -14,11 +14,11 @@ namespace UnityEngine
     }
 
     // Plays while enabled on an active object: a looping source until Stop, else for delay + clip length
-    // (unscaled time).
+    // (unscaled time). A one-shot also counts as playing for its clip's length (until Stop), clip unchanged.
     public class AudioSource : Behaviour
     {
         bool playing, paused;
-        double endTime;
+        double endTime, oneShotEndTime;
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
@@ -26,7 +26,7 @@ namespace UnityEngine
         public float spatialBlend { get; set; }
         public bool isPlaying
         {
-            get { return playing && !paused && enabled && gameObject.activeInHierarchy && (loop || World.unscaledTime < endTime); }
+            get { return !paused && enabled && gameObject.activeInHierarchy && ((playing && (loop || World.unscaledTime < endTime)) || World.unscaledTime < oneShotEndTime); }
         }
         public void Play() { Play(0UL); }
         public void Play(ulong delay)
@@ -36,10 +36,14 @@ namespace UnityEngine
             paused = false;
             endTime = World.unscaledTime + delay / 44100.0 + clip.length;
         }
-        public void Stop() { playing = false; paused = false; }
+        public void Stop() { playing = false; paused = false; oneShotEndTime = 0; }
         public void Pause() { paused = true; }
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+            if (!enabled || !gameObject.activeInHierarchy || clip is null) return;
+            oneShotEndTime = System.Math.Max(oneShotEndTime, World.unscaledTime + clip.length);
+        }
     }
 
     public sealed class AnimationClip : Object
