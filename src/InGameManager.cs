@@ -2732,15 +2732,15 @@ public class InGameManager : MonoBehaviour
                             }
                         }
 
-                        if (remainMiningCountPerSec[j] > 1f)
+                        if (remainMiningCountPerSec[j] >= 1f)
                         {
                             remainMiningCountPerSec[j] -= (int)remainMiningCountPerSec[j];
                         }
 
-                        totalStoneCount += Common.mainUserInfo.stoneCounts[j];
-
                         oneTimeMiningCount += count;
                     }
+
+                    totalStoneCount += Common.mainUserInfo.stoneCounts[j];
 
                     totalStoneCounts[j].SetValue(Common.mainUserInfo.stoneCounts[j]);
                 }

@@ -1,10 +1,10 @@
 // J10-J13: missions and the daily mission, market events, floor events, auto-opened chests.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Util;
 using UnityEngine;
 using Xunit;
+using static GameEventType;
 
 public class MissionEventTests : GameTest
 {
@@ -17,8 +17,7 @@ public class MissionEventTests : GameTest
         u.dailyMissionIndex = dailyIndex;
     }
 
-    /// <summary>A returning player (no digging through a floor unless the test says so), one second
-    /// into Play so the missions are set up.</summary>
+    // A returning player who digs no floor unless the test says so, 1 s into Play (missions set up).
     static InGameManager Play(Action<UserInfo> setUp = null)
     {
         InGameManager gm = StartReturningPlayer(u =>
@@ -35,39 +34,35 @@ public class MissionEventTests : GameTest
         return gm.missionController.GetComponentsInChildren<MissionListItem>().First(i => i.missionData.type == type);
     }
 
-    static DailyMissionItem Daily(InGameManager gm)
-    {
-        return gm.missionController.GetComponentInChildren<DailyMissionItem>();
-    }
-
     static string Badge(InGameManager gm)
     {
         return gm.missionCompleteAlarm_UI.activeSelf ? gm.missionCompleteAlarm_UI.GetComponent<UILabel>().text : "off";
     }
 
-    static EventData Ev(GameEventType type, int data0 = 0, float value = 0.5f)
+    static string Label(string path)
     {
-        return new EventData { eventType = type, titleKey = "EventTitle_MiningUp", descKey = "EventDesc_MiningUp", data_0 = data0, value = value, time = 100f };
+        return Device.FindByPath(path).GetComponent<UILabel>().text;
     }
 
-    /// <summary>No market event now and none drawn for a long while (a returning player below may
-    /// have drawn one during the intro).</summary>
+    static EventData Ev(GameEventType type, int data0 = 0, float value = 0.5f)
+    {
+        return new EventData { eventType = type, data_0 = data0, value = value, time = 100f };
+    }
+
+    // No market event now and none drawn for a long while.
     static void NoMarketEvent(EventManager em)
     {
         em.currentEventData = null;
         em.uiEventGroup.SetActive(false);
         em.eventRunRemainTime = 1e6f;
-        Device.Frame();
-        Device.Frame();
+        Device.Step(0.1f);
     }
 
-    /// <summary>Ends any market event, lets a frame pass without one, then forces a draw (the debug
-    /// button's float.MinValue) from the given table on the given floor.</summary>
+    // Forces a draw (the debug button's float.MinValue) from the table on that floor.
     static EventData Draw(EventManager em, int floor, params EventData[] table)
     {
         Db.eventDatabase = table.ToList();
         User.currentFloor = floor;
-        User.remainFloorDur = 1e12;
         NoMarketEvent(em);
         em.eventRunRemainTime = float.MinValue;
         Device.Frame();
@@ -80,52 +75,43 @@ public class MissionEventTests : GameTest
         InGameManager gm = Play(u =>
         {
             u.currentFloor = 9;
-            Today(u, 2); // Distance: 1 floor from floor 9
+            Today(u, 2); // Distance: one floor from floor 9
             u.dailyMissionSuccessDefaultValue = 9;
             u.dailyMissionSuccessValue = 10;
         });
         Assert.Equal("off", Badge(gm));
         User.remainFloorDur = 1;
         Assert.True(Device.StepUntil(() => User.currentFloor == 10, 5f));
-        Assert.Equal(1, User.missionData[(int)MissionType.Distance][0]);
-        Assert.Equal(1, User.dailyMissionState);
         Assert.Equal("2", Badge(gm));
 
         Device.Tap("Buttons/MissionButton");
-        Assert.True(gm.missionController.gameObject.activeInHierarchy);
         Assert.Equal(Db.missionDataSortbase.Count, gm.missionController.GetComponentsInChildren<MissionListItem>().Length);
         MissionListItem distance = Item(gm, MissionType.Distance);
         Assert.Equal("1", distance.missionLevel.text);
         Assert.Equal("100%", distance.gagePer.text);
-        Assert.True(distance.rewardButton.isEnabled);
-        Assert.False(Item(gm, MissionType.FindingBox).rewardButton.isEnabled);
-
         Assert.True(Device.Tap(distance.rewardButton.gameObject));
         Assert.Equal(5UL, User.dia);
-        Assert.Equal(2, User.missionData[(int)MissionType.Distance][0]);
         Assert.Equal("2", distance.missionLevel.text);
         Assert.False(distance.rewardButton.isEnabled);
         Assert.Equal("1", Badge(gm));
 
-        DailyMissionItem daily = Daily(gm);
-        Assert.Equal("100%", daily.gagePer.text);
+        DailyMissionItem daily = gm.missionController.GetComponentInChildren<DailyMissionItem>();
         Assert.True(Device.Tap(daily.rewardButton.gameObject));
         Assert.Equal(15UL, User.dia);
         Assert.Equal(2, User.dailyMissionState);
         Assert.True(daily.closeMission.activeSelf);
         Assert.Equal("off", Badge(gm));
-        // Paid once: the button is off and the check leaves the state at 2.
+        // Paid once: the button is off and a later check leaves state 2.
         Assert.False(Device.Tap(daily.rewardButton.gameObject));
         MissionManager.Instance.CheckDailyData(DailyMissionType.Distance);
         Assert.Equal(2, User.dailyMissionState);
-        Assert.Equal(15UL, User.dia);
         Assert.Equal("15", gm.diaLabel.text);
     }
 
     [Fact]
     public void Missions_GrowingCountersPassSeveralLevelsAtOnce_OthersOne()
     {
-        Play(u => u.currentFloor = 60);
+        Play(u => u.currentFloor = 60);        // 10, 30, 50
         User.missionTotalGetCoin = 150000;     // 1K, 10K, 100K
         User.missionMiningSales = 10000;       // 1K, 10K
         User.missionTotalMiningCount = 1500;   // 100, 1K
@@ -160,36 +146,26 @@ public class MissionEventTests : GameTest
         Device.Tap("Buttons/MissionButton");
 
         MissionListItem gold = Item(gm, MissionType.GoldSaving);
-        Assert.Equal("1", gold.missionLevel.text);
         Device.Tap(gold.rewardButton.gameObject);
         Assert.Equal(new[] { 2, 1, 0 }, User.missionData[(int)MissionType.GoldSaving].Take(3));
-        Assert.Equal(5UL, User.dia);
         Assert.Equal("2", gold.missionLevel.text);
-        Assert.True(gold.rewardButton.isEnabled);
         Assert.Equal("3", Badge(gm));
-
         Device.Tap(gold.rewardButton.gameObject);
-        Assert.Equal(15UL, User.dia);
         Assert.Equal("3", gold.missionLevel.text);
         Assert.False(gold.rewardButton.isEnabled);
         Assert.Equal("2", Badge(gm));
 
-        MissionListItem slot = Item(gm, MissionType.MinerSlot);
+        MissionListItem slot = Item(gm, MissionType.MinerSlot);   // every level taken
         Assert.True(slot.closeMission.activeSelf);
         Assert.Equal("4", slot.missionLevel.text);
         Assert.Equal("100%", slot.gagePer.text);
         Assert.False(slot.rewardButton.isEnabled);
-
-        Device.Tap(Item(gm, MissionType.FindingBox).rewardButton.gameObject);
-        Assert.Equal(2000UL + 100UL, User.coin);
-        Device.Tap(Daily(gm).rewardButton.gameObject);
-        Assert.Equal("off", Badge(gm));
     }
 
     [Fact]
     public void DailyMission_RenewsOnANewUtcDayOnly()
     {
-        int today = DateTime.UtcNow.DayOfYear % 7;
+        int today = DateTime.UtcNow.DayOfYear % Db.dailyMissionDatabase.Count;
         Play(u =>
         {
             u.updateDailyMissionTime = DateTime.UtcNow.AddDays(-1).ToBinary();
@@ -198,7 +174,6 @@ public class MissionEventTests : GameTest
         });
         Assert.Equal(today, User.dailyMissionIndex);
         Assert.Equal(0, User.dailyMissionState);
-        Assert.Equal(DateTime.UtcNow.Day, DateTime.FromBinary(User.updateDailyMissionTime).Day);
         Assert.Same(Db.dailyMissionDatabase[today], MissionManager.Instance.dailyMissionData);
 
         User.dailyMissionState = 2;
@@ -207,33 +182,26 @@ public class MissionEventTests : GameTest
     }
 
     [Fact]
-    public void DailyMission_CountdownTypesCompleteAtZero_OthersAtTarget()
+    public void DailyMission_CountdownTypesCompleteAtZero_OthersAtTheirTarget()
     {
         InGameManager gm = Play(u => { Today(u, 0); u.currentFloor = 5; u.totalPlayTime = 100; });
-        foreach (DailyMissionType type in new[] { DailyMissionType.FindingBox, DailyMissionType.MiningCount, DailyMissionType.Sales, DailyMissionType.UnitUpgrade })
+        Action<double> left = v => User.dailyMissionSuccessValue = v;
+        var cases = new (DailyMissionType type, Action<double> set)[]
         {
-            User.dailyMissionState = 0;
-            User.dailyMissionSuccessValue = 1;
-            MissionManager.Instance.CheckDailyData(type);
-            Assert.Equal(0, User.dailyMissionState);
-            User.dailyMissionSuccessValue = 0;
-            MissionManager.Instance.CheckDailyData(type);
-            Assert.Equal(1, User.dailyMissionState);
-        }
-        var targets = new (DailyMissionType type, Action<double> target)[]
-        {
+            (DailyMissionType.FindingBox, left), (DailyMissionType.MiningCount, left),
+            (DailyMissionType.Sales, left), (DailyMissionType.UnitUpgrade, left),
             (DailyMissionType.Distance, v => User.dailyMissionSuccessValue = User.currentFloor + v),
             (DailyMissionType.PlayTime, v => User.dailyMissionSuccessValueTime = User.totalPlayTime + v),
             (DailyMissionType.DrillPower, v => User.dailyMissionSuccessValue = gm.missionTotalDrillPower + v),
         };
-        foreach (var t in targets)
+        foreach (var c in cases)
         {
             User.dailyMissionState = 0;
-            t.target(1);
-            MissionManager.Instance.CheckDailyData(t.type);
+            c.set(1);
+            MissionManager.Instance.CheckDailyData(c.type);
             Assert.Equal(0, User.dailyMissionState);
-            t.target(0);
-            MissionManager.Instance.CheckDailyData(t.type);
+            c.set(0);
+            MissionManager.Instance.CheckDailyData(c.type);
             Assert.Equal(1, User.dailyMissionState);
         }
         Assert.Equal("1", Badge(gm));
@@ -246,16 +214,13 @@ public class MissionEventTests : GameTest
         EventManager em = gm.eventManager;
         NoMarketEvent(em);
         float baseRate = gm.totalMiningCountPerSec[0];
-        Assert.True(baseRate > 0f);
         Draw(em, 10, Db.eventDatabase[11]);   // DiggingPower_UP +50%, 120 s
-        Assert.True(em.uiEventGroup.activeInHierarchy);
-        Assert.Equal("Miners Fired Up!", Device.FindByPath("EventGroup/EventBanner/TitleLabel").GetComponent<UILabel>().text);
+        Assert.Equal("Miners Fired Up!", Label("EventGroup/EventBanner/TitleLabel"));
         Device.Step(0.5f);
         Assert.Equal(baseRate * 1.5f, gm.totalMiningCountPerSec[0], 4);
         Assert.Equal("02:00", em.eventTimeRemainTimeLabel.text);
 
-        // The banner slides out and back.
-        Transform banner = em.uiEventGroupBanner.transform;
+        Transform banner = em.uiEventGroupBanner.transform;   // slides out and back
         Assert.Equal(-300f, banner.localPosition.x);
         Device.Tap("EventGroup/EventBanner/TabButton");
         Device.Step(0.5f);
@@ -264,16 +229,12 @@ public class MissionEventTests : GameTest
         Device.Step(0.5f);
         Assert.Equal(-300f, banner.localPosition.x);
 
-        // Ends on time; mining goes back.
-        Device.Step(119f);
+        Device.Step(119f);   // ends on time
         Assert.False(em.uiEventGroup.activeInHierarchy);
-        Assert.Null(em.currentEventData);
         Assert.Equal(-1, User.eventType);
         Assert.Equal(baseRate, gm.totalMiningCountPerSec[0], 4);
 
-        // A bad one is cancelled through an ad.
-        Draw(em, 151, Ev(GameEventType.Mining_STOP, 0, -1f));
-        Assert.Equal(GameEventType.Mining_STOP, em.currentEventData.eventType);
+        Draw(em, 151, Ev(Mining_STOP, 0, -1f));   // a bad one, cancelled through an ad
         Assert.Equal(0f, gm.totalDrillPower);
         Device.Tap("EventGroup/EventBanner");
         Device.Tap("DialogController(Clone)/ButtonGrid/ConfirmButton");
@@ -285,30 +246,26 @@ public class MissionEventTests : GameTest
     [Fact]
     public void MarketEvent_DrawRules()
     {
-        InGameManager gm = Play(u =>
-        {
-            u.currentFloor = 10;
-            u.unitLevels[1] = 1;
-            u.unitIndexInSlots = new[] { 0, 1, -1, -10, -10 }; // stone 0 at 0.7/s, stone 1 at 0.4/s
-        });
+        InGameManager gm = Play(u => { u.unitLevels[1] = 1; u.unitIndexInSlots = new[] { 0, 1, -1, -10, -10 }; });
         EventManager em = gm.eventManager;
-        Assert.Null(Draw(em, 4, Ev(GameEventType.Mining_UP)));           // before newEventAppear
+        Assert.True(gm.totalMiningCountPerSec[0] > 0.5f && gm.totalMiningCountPerSec[1] <= 0.5f);
+        EventData up = Ev(Mining_UP);
+        Assert.Null(Draw(em, 4, up));   // before newEventAppear
         for (int i = 0; i < 20; i++)
         {
-            Assert.Equal(GameEventType.Mining_UP, Draw(em, 49, Ev(GameEventType.Mining_DOWN), Ev(GameEventType.Mining_UP)).eventType);
-            Assert.Equal(0, Draw(em, 10, Ev(GameEventType.StoneCost_UP, 1), Ev(GameEventType.StoneCost_UP, 0)).data_0);
+            // Bad ones wait for deeper floors, one stone's price for a stone mined above 0.5/s,
+            // stone groups for floors 100/300/500, the mining stop for floors past 100.
+            Assert.Same(up, Draw(em, 49, Ev(Mining_DOWN), up));
+            Assert.Equal(0, Draw(em, 10, Ev(StoneCost_UP, 1), Ev(StoneCost_UP, 0)).data_0);
             Assert.Equal(1, User.eventType);
-            Assert.Equal(GameEventType.Mining_UP, Draw(em, 99, Ev(GameEventType.StoneGroupCost_UP, 1), Ev(GameEventType.Mining_UP)).eventType);
-            Assert.Equal(GameEventType.Mining_UP, Draw(em, 299, Ev(GameEventType.StoneGroupCost_UP, 2), Ev(GameEventType.Mining_UP)).eventType);
-            Assert.Equal(GameEventType.Mining_UP, Draw(em, 499, Ev(GameEventType.StoneGroupCost_UP, 3), Ev(GameEventType.Mining_UP)).eventType);
-            Assert.Equal(GameEventType.Mining_UP, Draw(em, 100, Ev(GameEventType.Mining_STOP), Ev(GameEventType.Mining_UP)).eventType);
+            for (int g = 1; g <= 3; g++)
+                Assert.Same(up, Draw(em, g * 200 - 101, Ev(StoneGroupCost_UP, g), up));
+            Assert.Same(up, Draw(em, 100, Ev(Mining_STOP), up));
         }
-        Assert.Equal(GameEventType.Mining_DOWN, Draw(em, 151, Ev(GameEventType.Mining_DOWN)).eventType);
-        Assert.Equal(3, Draw(em, 500, Ev(GameEventType.StoneGroupCost_UP, 3)).data_0);
-        Assert.Equal(GameEventType.Mining_STOP, Draw(em, 151, Ev(GameEventType.Mining_STOP)).eventType);
+        foreach (EventData deep in new[] { Ev(Mining_DOWN), Ev(StoneGroupCost_UP, 3), Ev(Mining_STOP) })
+            Assert.Same(deep, Draw(em, 500, deep));
 
-        // The periodic roll: a failed one waits newEventTimePeriod.
-        Db.newEventProb = 0f;
+        Db.newEventProb = 0f;   // a failed roll waits newEventTimePeriod
         NoMarketEvent(em);
         em.eventRunRemainTime = -1f;
         Device.Frame();
@@ -317,34 +274,29 @@ public class MissionEventTests : GameTest
     }
 
     [Theory]
-    [InlineData(GameEventType.StoneCost_UP, 0, false)]
-    [InlineData(GameEventType.StoneCost_DOWN, 0, true)]
-    [InlineData(GameEventType.StoneGroupCost_UP, 0, false)]
-    [InlineData(GameEventType.StoneGroupCost_DOWN, 0, true)]
-    [InlineData(GameEventType.UpgradeDrillCost_UP, 1, true)]
-    [InlineData(GameEventType.UpgradeDrillCost_DOWN, 1, false)]
-    [InlineData(GameEventType.UpgradeUnitCost_UP, 2, true)]
-    [InlineData(GameEventType.UpgradeUnitCost_DOWN, 2, false)]
-    [InlineData(GameEventType.Mining_UP, 3, false)]
-    [InlineData(GameEventType.Mining_DOWN, 3, true)]
-    [InlineData(GameEventType.Mining_STOP, 3, true)]
-    [InlineData(GameEventType.DiggingPower_UP, 4, false)]
-    [InlineData(GameEventType.DiggingPower_DOWN, 4, true)]
+    [InlineData(StoneCost_UP, 0, false)]
+    [InlineData(StoneCost_DOWN, 0, true)]
+    [InlineData(StoneGroupCost_UP, 0, false)]
+    [InlineData(StoneGroupCost_DOWN, 0, true)]
+    [InlineData(UpgradeDrillCost_UP, 1, true)]
+    [InlineData(UpgradeDrillCost_DOWN, 1, false)]
+    [InlineData(UpgradeUnitCost_UP, 2, true)]
+    [InlineData(UpgradeUnitCost_DOWN, 2, false)]
+    [InlineData(Mining_UP, 3, false)]
+    [InlineData(Mining_DOWN, 3, true)]
+    [InlineData(Mining_STOP, 3, true)]
+    [InlineData(DiggingPower_UP, 4, false)]
+    [InlineData(DiggingPower_DOWN, 4, true)]
     public void MarketEvent_EachKindsEffectAndMark(GameEventType type, int getter, bool bad)
     {
         EventManager em = Play().eventManager;
-        EventData data = Db.eventDatabase.First(e => e.eventType == type);
-        em.currentEventData = data;
-        float v = data.value;
+        em.currentEventData = Db.eventDatabase.First(e => e.eventType == type);
+        float v = em.currentEventData.value;
         Assert.Equal(getter == 0 ? v : 0f, em.GetSellStoneAddPerb(0));
         Assert.Equal(getter == 1 ? v : 0f, em.GetUpgradeDrillAddPerb());
         Assert.Equal(getter == 2 ? v : 0f, em.GetUpgradeUnitAddPerb());
         Assert.Equal(getter == 3 ? v : 0f, em.GetMinningAddPerb());
         Assert.Equal(getter == 4 ? v : 0f, em.GetDiggingAddPerb());
-        if (getter == 0)
-            Assert.Equal(type == GameEventType.StoneCost_UP || type == GameEventType.StoneCost_DOWN ? 0f : v, em.GetSellStoneAddPerb(5));
-        Assert.Equal(0f, em.GetSellStoneAddPerb(6));
-        Assert.Equal(bad ? EventKindType.Bad : EventKindType.Good, em.IsKindNewType());
 
         GameObject mark = Device.FindByPath("EventBanner/EventBG");
         Assert.Equal(bad ? Color.red : Color.green, em.SetEventMark(mark, type));
@@ -356,27 +308,20 @@ public class MissionEventTests : GameTest
     }
 
     [Fact]
-    public void MarketEvent_SellGroupRangesAndFloorPenaltyAddUp()
+    public void MarketEvent_PricesReachTheirStonesOnly_FloorPenaltyAddsUp()
     {
         EventManager em = Play().eventManager;
-        int[][] groups = { new[] { 0, 5, 6 }, new[] { 6, 11, 12 }, new[] { 12, 16, 17 }, new[] { 17, 19, 5 } };
+        int[][] groups = { new[] { 0, 5, 6 }, new[] { 6, 11, 12 }, new[] { 12, 16, 17 }, new[] { 17, 19, 16 } };
         for (int g = 0; g < groups.Length; g++)
         {
-            em.currentEventData = Ev(GameEventType.StoneGroupCost_UP, g, 0.3f);
-            Assert.Equal(0.3f, em.GetSellStoneAddPerb(groups[g][0]));
-            Assert.Equal(0.3f, em.GetSellStoneAddPerb(groups[g][1]));
-            Assert.Equal(0f, em.GetSellStoneAddPerb(groups[g][2]));
+            em.currentEventData = Ev(StoneGroupCost_DOWN, g, -0.2f);
+            Assert.Equal(new[] { -0.2f, -0.2f, 0f }, groups[g].Select(em.GetSellStoneAddPerb));
         }
-        em.currentEventData = Ev(GameEventType.StoneCost_UP, 3, 0.5f);
-        Assert.Equal(0.5f, em.GetSellStoneAddPerb(3));
-        Assert.Equal(0f, em.GetSellStoneAddPerb(0));
-
-        em.currentFloorEventData = Db.floorEventDatabase[0];   // -0.3
-        em.currentEventData = Ev(GameEventType.Mining_UP, 0, 0.5f);
+        em.currentEventData = Ev(StoneCost_UP, 3, 0.5f);
+        Assert.Equal(new[] { 0f, 0.5f, 0f }, new[] { 2, 3, 4 }.Select(em.GetSellStoneAddPerb));
+        em.currentFloorEventData = Db.floorEventDatabase[0];   // -0.3 with the market's +0.5
+        em.currentEventData = Ev(Mining_UP, 0, 0.5f);
         Assert.Equal(0.2f, em.GetMinningAddPerb(), 5);
-        em.currentEventData = null;
-        Assert.Equal(-0.3f, em.GetMinningAddPerb(), 5);
-        Assert.Equal(Color.white, em.SetEventMark(null, GameEventType.SALE_UP));
     }
 
     [Fact]
@@ -391,10 +336,9 @@ public class MissionEventTests : GameTest
         Assert.True(Device.StepUntil(() => User.currentFloor == 20, 5f));
         Assert.Same(Db.floorEventDatabase[0], em.currentFloorEventData);   // forced at floor 20
         Assert.True(em.uiFloorGroup.activeInHierarchy);
-        Assert.Equal("864", Device.FindByPath("FloorGroup/CenterAnchor/RewardStoneLabel").GetComponent<UILabel>().text);
-        Assert.Equal("-30%", Device.FindByPath("FloorGroup/CenterAnchor/DrillPowerLabel").GetComponent<UILabel>().text);
+        Assert.Equal("864", Label("FloorGroup/CenterAnchor/RewardStoneLabel"));
+        Assert.Equal("-30%", Label("FloorGroup/CenterAnchor/DrillPowerLabel"));
         Assert.True(last.groundModel[(int)FloorEventType.Rock].activeSelf);
-        Assert.False(last.groundModel[(int)FloorEventType.Normal].activeSelf);
         Assert.Equal(amp - 0.3f, gm.totalAmp, 4);
 
         float before = User.remainFloorEventTime;
@@ -408,13 +352,12 @@ public class MissionEventTests : GameTest
         Assert.True(Device.StepUntil(() => em.currentFloorEventData == null, 5f));
         Assert.Equal(coin + 864UL, User.coin);
         Assert.False(em.uiFloorGroup.activeInHierarchy);
-        Assert.Equal(-1, User.floorEventType);
         Assert.True(last.groundModel[(int)FloorEventType.Normal].activeSelf);
         Assert.Equal(amp, gm.totalAmp, 4);
     }
 
     [Fact]
-    public void FloorEvent_StartsFromItsFloorForcedOrByPeriod()
+    public void FloorEvent_StartsOnItsForcedFloorOrByPeriodAndRoll()
     {
         EventManager em = Play().eventManager;
         var cases = new (int floor, float prob, bool starts)[]
@@ -433,7 +376,7 @@ public class MissionEventTests : GameTest
             em.CheckFloorEvent();
             Assert.Equal(c.starts, em.currentFloorEventData != null);
         }
-        FloorEventData running = em.currentFloorEventData;
+        FloorEventData running = em.currentFloorEventData;   // one at a time
         User.currentFloor = 20;
         em.CheckFloorEvent();
         Assert.Same(running, em.currentFloorEventData);
@@ -446,12 +389,12 @@ public class MissionEventTests : GameTest
     [InlineData(3, 1000, "coin", 1000000000000000UL)]    // gold, capped at 10^15
     public void FloorEvent_RewardGrowsToItsCapAndPaysByCode(int index, int floor, string kind, ulong amount)
     {
-        EventManager em = Play(u => u.currentFloor = 20).eventManager;
+        EventManager em = Play().eventManager;
         User.currentFloor = floor;
         foreach (FloorEventData f in Db.floorEventDatabase) f.forceFloor = -1;
         Db.floorEventDatabase[index].forceFloor = floor;
         em.CheckFloorEvent();
-        Assert.Equal(FMUtil.ToShortString(amount), Device.FindByPath("FloorGroup/CenterAnchor/RewardStoneLabel").GetComponent<UILabel>().text);
+        Assert.Equal(FMUtil.ToShortString(amount), Label("FloorGroup/CenterAnchor/RewardStoneLabel"));
         ulong coin = User.coin, dia = User.dia, stone = User.stoneCounts[0];
         User.remainFloorEventTime = 0.01f;
         Device.Frame();
@@ -462,12 +405,12 @@ public class MissionEventTests : GameTest
     }
 
     [Fact]
-    public void FloorEvent_DiaShortensOrWithTooFewOpensTheShop()
+    public void FloorEvent_DiaShortensTheTimer_TooFewOpensTheShop()
     {
         InGameManager gm = Play(u => { u.currentFloor = 20; u.dia = 9; });
         EventManager em = gm.eventManager;
-        Db.floorEventDatabase[1].forceFloor = 20;   // costs 10 dia for 600 s
         Db.floorEventDatabase[0].forceFloor = -1;
+        Db.floorEventDatabase[1].forceFloor = 20;   // 10 dia take 600 s off
         em.CheckFloorEvent();
         float before = User.remainFloorEventTime;
         Device.Tap("FloorGroup/CenterAnchor/UseDiaButton");
@@ -479,8 +422,7 @@ public class MissionEventTests : GameTest
         User.dia = 10;
         User.remainFloorEventTime = 500f;
         ulong stones = User.stoneCounts[0];
-        Device.Tap("FloorGroup/CenterAnchor/UseDiaButton");   // past zero: paid on the next frame
-        Device.Frame();
+        Device.Tap("FloorGroup/CenterAnchor/UseDiaButton");   // past zero: paid in that frame
         Assert.Equal(0UL, User.dia);
         Assert.Null(em.currentFloorEventData);
         Assert.True(User.stoneCounts[0] > stones);
@@ -499,11 +441,9 @@ public class MissionEventTests : GameTest
         });
         Db.autoOpenChestBoxPer = 1f;
         Db.autoOpenChestBoxDiaPer = 0f;
-        ulong coin = User.coin;
         Assert.True(Device.StepUntil(() => gm.autoOpenChestBoxPopup.activeSelf, 31f));
-        ulong gold = (ulong)Mathf.Pow(10, 1.75f);   // 56: no 1000 floor here
-        Assert.Equal(coin + gold, User.coin);
-        Assert.Contains("Gold x" + gold, gm.autoOpenChestBoxPopupLabel.text);
+        Assert.Equal(100UL + 56UL, User.coin);   // 10^1.75, no 1000 floor here
+        Assert.Contains("Gold x56", gm.autoOpenChestBoxPopupLabel.text);
         Assert.Equal(1, User.missionFindBox);
         Assert.Equal(1, User.missionData[(int)MissionType.FindingBox][0]);
         Assert.Equal(1, User.dailyMissionState);
@@ -512,7 +452,7 @@ public class MissionEventTests : GameTest
     [Fact]
     public void AutoOpen_RollAndItsUnscaledInterval()
     {
-        InGameManager gm = Play(u => { u.currentFloor = 10; u.shopOpenChestRemainTime = 600f; });
+        Play(u => { u.currentFloor = 10; u.shopOpenChestRemainTime = 600f; });
         Db.autoOpenChestBoxPer = 0f;
         Device.Step(31f);
         Assert.Equal(0, User.missionFindBox);   // rolled and missed

@@ -3,7 +3,6 @@
 // saved start times back instead of waiting.
 using System;
 using System.Linq;
-using Assets.Scripts.Util;
 using UnityEngine;
 using Xunit;
 
@@ -16,22 +15,17 @@ public class ShopVideoSaveTests : GameTest
     static UserInfo User { get { return Common.mainUserInfo; } }
 
     /// <summary>A returning player on floor 3 with the first miner (0.3 and 0.1 stones per second and
-    /// floor, 6.9 gold a second), digging a floor that outlasts the test.</summary>
-    static InGameManager Start(Action<UserInfo> setUp)
+    /// floor, 6.9 gold a second), digging a floor that outlasts the test, a second into Play (the
+    /// start's offline check and the missions done).</summary>
+    static InGameManager Play(Action<UserInfo> setUp = null)
     {
-        return StartReturningPlayer(u =>
+        InGameManager game = StartReturningPlayer(u =>
         {
             u.currentFloor = 3;
             u.remainFloorDur = 100000;
             u.unitIndexInSlots[0] = 0;
             if (setUp != null) setUp(u);
         });
-    }
-
-    /// <summary>Play with the start's offline check and missions done.</summary>
-    static InGameManager Play(Action<UserInfo> setUp = null)
-    {
-        InGameManager game = Start(setUp);
         Device.Step(1f);
         return game;
     }
@@ -297,10 +291,10 @@ public class ShopVideoSaveTests : GameTest
         ulong coin = User.coin;
         Assert.True(stones > 0);
         StartToPlay();
-        Device.Step(1f);
         Assert.Equal(stones, User.stoneCounts[0]);
         Assert.Equal(3, User.currentFloor);
         Assert.Equal(coin, User.coin);
+        Device.Step(1f);
         Assert.Equal("", Dialogs());
 
         // Two hours away: 6.9 gold a second x 7200 s x 0.06 = 2980.8, paid as shown ("2.98K").
@@ -335,26 +329,36 @@ public class ShopVideoSaveTests : GameTest
         Assert.Equal(coin + gold, User.coin);
     }
 
-    [Fact]
-    public void AdPause_IsReplayedTickByTick_NotPaidAsOfflineGold()
+    static double StoredStones()
     {
-        InGameManager game = Play();
+        return User.stoneCounts.Aggregate(0.0, (sum, count) => sum + count);
+    }
+
+    [Theory]
+    [InlineData(0)]
+    [InlineData(495)]
+    public void AdPause_IsReplayedTickByTick_NotPaidAsOfflineGold(int unminedStones)
+    {
+        // Stones of a kind no miner digs take room in the 500 of storage.
+        InGameManager game = Play(u => u.stoneCounts[5] = (ulong)unminedStones);
         ulong coin = User.coin;
 
         // The app is paused while the ad plays, for 30 s.
         Device.Tap(GoldVideo);
         Device.Tap(Confirm);
         Device.Pause(true);
-        ulong stones = User.stoneCounts[0];
+        double stones = StoredStones();
         double dur = User.remainFloorDur;
         Common.showAdsGameOffTime = DateTime.UtcNow.AddSeconds(-30).ToBinary();
         User.gameOffTime = DateTime.UtcNow.AddHours(-2).ToBinary();
         Device.Pause(false);
 
-        // One tick a second: drill power 11 and 0.9 of the first stone (0.3 x floor 3) each.
+        // One tick a second: drill power 11, and 0.9 + 0.3 stones (rates x floor 3) while the
+        // storage has room.
         double ticks = (dur - User.remainFloorDur) / game.totalDrillPower;
         Assert.InRange(ticks, 29.99, 31.01);
-        Assert.InRange((double)(User.stoneCounts[0] - stones), 0.9 * ticks - 1, 0.9 * ticks + 1);
+        double expected = Math.Min(stones + 1.2 * ticks, 500);
+        Assert.InRange(StoredStones(), expected - 1.5, expected + 2);
         Assert.Equal(0L, Common.showAdsGameOffTime);
         Assert.Equal(coin, User.coin);
 

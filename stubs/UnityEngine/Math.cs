@@ -239,7 +239,9 @@ namespace UnityEngine
 
     public static class Random
     {
-        static readonly System.Random rng = new System.Random();
+        // Seeded anew with each fresh world, so a run of the same input draws the same numbers.
+        static System.Random rng = new System.Random(0);
+        internal static void Reset() { rng = new System.Random(0); }
         public static float value { get { return (float)rng.NextDouble(); } }
         // Inclusive of max.
         public static float Range(float min, float max) { return min + (max - min) * (float)(rng.Next(0, 16777217) / 16777216.0); }

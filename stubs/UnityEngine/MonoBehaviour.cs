@@ -244,6 +244,7 @@ namespace UnityEngine
             Screen.Reset();
             Application.Reset();
             Resources.Reset();
+            Random.Reset();
         }
     }
 
