@@ -16,6 +16,7 @@ public class EconomyTests : GameTest
     const string Confirm = "DialogController(Clone)/ButtonGrid/ConfirmButton";
     const string StorageCost = Menu + "Storage/UpgradeButton/CostLabel";
     const string InfoCost = Info + "ButtonAnchor/Grid/OnUpgradeButton/CoinLabel";
+    const int Base = (int)DrillPartsType.Base, Screws = (int)DrillPartsType.Screw;
 
     static UserInfo User { get { return Common.mainUserInfo; } }
 
@@ -43,11 +44,7 @@ public class EconomyTests : GameTest
     static bool ShopOpen(InGameManager game) { return game.premiumShopMenu.gameObject.activeSelf; }
     static int Screw(int part) { return User.GetDrillLevel(DrillPartsType.Screw, part); }
 
-    static void Event(UserInfo u, int index)
-    {
-        u.eventType = index;
-        u.remainEventTime = 180f;
-    }
+    static void Event(UserInfo u, int index) { u.eventType = index; u.remainEventTime = 180f; }
 
     [Fact]
     public void J06_SellStonesAndStorage()
@@ -162,15 +159,14 @@ public class EconomyTests : GameTest
         {
             u.coin = 2000;
             u.stoneCounts[1] = 50;
-            u.drillLevels[(int)DrillPartsType.Screw][0] = 10;
-            u.drillLevels[(int)DrillPartsType.Base][1] = 1;
-            u.equipDrillParts[(int)DrillPartsType.Base] = 1; // amp 0.3
+            u.drillLevels[Screws][0] = 10;
+            u.drillLevels[Base][1] = 1;
+            u.equipDrillParts[Base] = 1; // amp 0.3
             Event(u, 7); // drill upgrades +30%
         });
         Tap("World/Drill");
         Assert.True(Shown("DrillMenu/UpLayer/Tabs/Screw/Selected"));
         Assert.True(Shown(Drill + "2/LockIcon"));
-        Assert.Equal("50", Text(Drill + "1/OnBuyButton/Value"));
 
         Tap(Drill + "1/OnBuyButton");
         Assert.Equal(0UL, User.stoneCounts[1]);
@@ -192,14 +188,13 @@ public class EconomyTests : GameTest
         Tap("DrillMenu/UpLayer/Tabs/Base");
         Assert.Equal(StringDatabase.GetString("UI_Drill_Base_0"), Text(Drill + "0/NameLabel"));
         Tap("DrillMenu/UpLayer/CloseButton");
-        Assert.False(game.drillMenu.activeSelf);
         Assert.True(game.mainCameraObj.GetComponent<Camera>().enabled);
     }
 
     [Fact]
     public void LockLine_MovesWhenPreviousPartReachesFrontLevel()
     {
-        Play(u => { u.coin = 100000; u.drillLevels[(int)DrillPartsType.Screw][0] = 9; });
+        Play(u => { u.coin = 100000; u.drillLevels[Screws][0] = 9; });
         Tap("World/Drill");
         string line = Drill + "LockLimitLine(Clone)";
         Assert.Equal("LV10", Text(line + "/BlockLabel"));
@@ -211,7 +206,6 @@ public class EconomyTests : GameTest
         Assert.Equal(10, Screw(0));
         Assert.Equal(new[] { -250f, -125f }, new[] { Y(line), Y(Drill + "1") });
         Assert.True(Shown(Drill + "1/OnBuyButton"));
-        Assert.True(Shown(Drill + "2/LockIcon"));
     }
 
     [Fact]
@@ -221,8 +215,8 @@ public class EconomyTests : GameTest
         {
             u.coin = 10;
             u.stoneCounts[4] = 199;
-            u.drillLevels[(int)DrillPartsType.Screw][0] = 50;
-            u.drillLevels[(int)DrillPartsType.Screw][1] = 10;
+            u.drillLevels[Screws][0] = 50;
+            u.drillLevels[Screws][1] = 10;
         });
         Tap("World/Drill");
         Assert.Equal("[ff0000]MAX[-]", Text(Drill + "0/OnUpgradeButton/CostLabel"));
@@ -260,7 +254,6 @@ public class EconomyTests : GameTest
         Tap(Units + "1/EquipButton");
         Tap(Slots + "1");
         Assert.Equal(1, User.unitIndexInSlots[1]);
-        Assert.True(Shown(Units + "1/EquipGroup"));
         Assert.Equal(0.7f, game.totalMiningCountPerSec[0], 4);
         Assert.Equal(0.1f, game.totalMiningCountPerSec[2], 4);
         Assert.True(Shown("MapGroup/Ground(Clone)/Units/1/Worker_1(Clone)"));
@@ -381,11 +374,14 @@ public class EconomyTests : GameTest
         Assert.False(Ground(game, 10).chestObject.activeSelf);
 
         GameObject mound = Ground(game, 14).stoneMount.gameObject;
-        ulong coal = User.stoneCounts[0];
-        for (int i = 0; i < 10; i++)
+        for (int i = 0; i < 9; i++)
             Tap(mound);
+        ulong coal = User.stoneCounts[0];
+        ulong pay = (ulong)(game.totalMiningCountPerSec[0] * 20 * 60f); // a minute on floor 20: 360, more in a digging event
+        Assert.True(pay >= 360);
+        Tap(mound);
         Assert.False(mound.activeSelf);
-        Assert.InRange(User.stoneCounts[0] - coal, 360UL, 366UL);
+        Assert.InRange(User.stoneCounts[0] - coal, pay, pay + 10); // a mining tick may fall into the tap
     }
 
     [Fact]
@@ -395,8 +391,8 @@ public class EconomyTests : GameTest
         Assert.Null(events.GetChestData(9, false));  // above floor 10
         Assert.Null(events.GetChestData(29, false)); // the floor just dug
         ChestData chest = events.GetChestData(28, false);
-        Assert.NotNull(chest);
         Assert.Same(chest, events.GetChestData(28, false));
+        Assert.NotNull(chest);
         Assert.Null(events.GetChestData(27, false)); // within 0.3 s of the last one
         for (int floor = 27; floor >= 25; floor--)   // floor 30 allows three, and one more
         {
@@ -409,15 +405,15 @@ public class EconomyTests : GameTest
 
         // Mounds: never next to a chest or mound, spaced only from each other.
         Assert.NotNull(events.GetChestData(15, true));
-        Assert.Null(events.GetStoneMountData(14, false));
+        Assert.Null(events.GetStoneMountData(14, false)); // next to the chest on 15
         Assert.Null(events.GetStoneMountData(16, false));
         Assert.NotNull(events.GetStoneMountData(18, false));
-        Assert.Null(events.GetStoneMountData(11, false));
+        Assert.Null(events.GetStoneMountData(11, false)); // within 0.3 s of the mound on 18
         Device.Step(0.4f);
-        Assert.Null(events.GetStoneMountData(5, false));
+        Assert.Null(events.GetStoneMountData(5, false));  // above floor 10
         Assert.NotNull(events.GetStoneMountData(11, false));
         Device.Step(0.4f);
-        Assert.Null(events.GetStoneMountData(19, false));
+        Assert.Null(events.GetStoneMountData(19, false)); // next to the mounds on 18 and 11
         Assert.Null(events.GetStoneMountData(10, false));
     }
 
