@@ -510,7 +510,9 @@ public static class Scenes
     static void BuildEventUI(GameObject ui, EventManager em)
     {
         // Market event: banner (slides out and back), remaining time, alerts.
-        em.uiEventGroup = Child(ui, "EventGroup");
+        // Outside the in-game HUD: EventManager reads a hidden group as "no event", and the HUD is
+        // hidden until Play, so a saved event would be redrawn at every start.
+        em.uiEventGroup = Child(ui.transform.parent.gameObject, "EventGroup");
         em.uiEventGroupBanner = Child(em.uiEventGroup, "EventBanner");
         Slide(em.uiEventGroupBanner, new Vector3(-300f, 0f, 0f), Vector3.zero);
         Button(em.uiEventGroup, "EventBanner", em, "OnTouchedEventBanner");

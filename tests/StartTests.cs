@@ -398,4 +398,23 @@ public class StartTests : GameTest
         Assert.Equal(0.363f, game.totalMiningCountPerSec[0], 3);
         Assert.Equal(11f * 1.1f, game.totalDrillPower, 3);
     }
+    [Fact]
+    public void Restart_KeepsTheRunningMarketEvent()
+    {
+        PlayerLoop.ResetWorld();
+        GameDataBase.GetInstance().Initialize();
+        UserInfo user = new UserInfo();
+        user.tutorialClearIndex = 5;
+        user.currentFloor = 6;
+        user.eventType = 5;
+        user.remainEventTime = 60f;
+        user.SaveData();
+        Device.Start();
+        Assert.True(Device.StepUntil(() => InGameManager._instance != null, 20f));
+        // A new event would be forced the moment the manager saw no event running.
+        InGameManager._instance.eventManager.eventRunRemainTime = float.MinValue;
+        Assert.True(Device.StepUntil(() => InGameManager._instance.sceneState == SceneState.Play, 30f));
+        Assert.Equal(5, Common.mainUserInfo.eventType);
+        Assert.Same(GameDataBase.GetInstance().eventDatabase[5], InGameManager._instance.eventManager.currentEventData);
+    }
 }
