@@ -1717,14 +1717,16 @@ public class InGameManager : MonoBehaviour
     /// </summary>
     void ResetFloorGround()
     {
+        // Once the window has recycled the objects, entry i of floorQueue is the one on floor i.
+        List<CaveGroundController> grounds = floorQueue.Count == 0 ? floorGroundConts : floorQueue;
         for (int i = 0; i < MaxRenderFloorCount; i++)
         {
             if (i < Common.mainUserInfo.currentFloor)
             {
-                floorGroundConts[i].Initialize(false);
+                grounds[i].Initialize(false);
             }
 
-            floorGroundConts[i].gameObject.SetActive(i < Common.mainUserInfo.currentFloor);
+            grounds[i].gameObject.SetActive(i < Common.mainUserInfo.currentFloor);
         }
 
         preCurrentCameraFloor = 5;

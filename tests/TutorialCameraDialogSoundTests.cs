@@ -170,6 +170,20 @@ public class TutorialCameraDialogSoundTests : GameTest
         Assert.Equal(Floors(first, last), Shown());
     }
 
+    [Fact]
+    public void FloorWindow_AtTheSurfaceShowsTheDugFloorsOnly()
+    {
+        StartReturningPlayer(u => u.currentFloor = 6);
+        Device.Step(1f);
+        Device.Tap("BottomAnchor/DownArrowButton");
+        Device.Step(1f);
+        DragToFloor(0, 1);
+        Device.Scroll(3f);
+        Device.Frame();
+        Assert.True(CameraY >= 0f);
+        Assert.Equal(Floors(0, 5), Shown());
+    }
+
     /// <summary>Drags the camera to a floor, at most that many floors per frame.</summary>
     static void DragToFloor(int floor, int floorsPerDrag)
     {
