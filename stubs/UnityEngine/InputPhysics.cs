@@ -53,7 +53,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float aspect { get { return Screen.height == 0 ? 1f : (float)Screen.width / Screen.height; } }
 
@@ -68,11 +67,6 @@ namespace UnityEngine
             Vector3 c = transform.position;
             float hh = orthographicSize, hw = orthographicSize * aspect;
             return new Vector3(c.x + (position.x - 0.5f) * 2f * hw, c.y + (position.y - 0.5f) * 2f * hh, c.z + position.z);
-        }
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 v = WorldToViewportPoint(position);
-            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
         }
         public Ray ScreenPointToRay(Vector3 pos)
         {

@@ -22,7 +22,6 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public float spatialBlend { get; set; }
         public bool isPlaying
         {
@@ -92,7 +91,6 @@ namespace UnityEngine
         Material[] own;
         int ownOwner;
         public bool enabled { get; set; } = true;
-        public int sortingOrder { get; set; }
 
         Material[] Shared() { if (shared == null) shared = new[] { new Material() }; return shared; }
         public Material[] materials
