@@ -365,7 +365,7 @@ public static class Scenes
         gm.uiCamera = Add<Camera>(uiCameraObj);
 
         gm.versionLabel = Label(uiRootObj, "VersionLabel", "1.0.0");
-        gm.blackMask = Off(Child(uiRootObj, "BlackMask"));
+        gm.blackMask = Child(uiRootObj, "BlackMask");
 
         // Loading overlay (hides itself after Common.LoadingWaitingTime), shared with the GDPR panel.
         gm.loadingUI = Off(Child(uiRootObj, "Loading"));
