@@ -220,7 +220,7 @@ public static class Scenes
         UIRoot uiRoot = Add<UIRoot>(uiRootObj);
         Add<Camera>(uiRootObj, "Camera");
         GameObject loading = Off(Label(uiRootObj, "Loading", "Loading").gameObject);
-        GameObject logo = Off(Label(uiRootObj, "CompanyLogo", "Velrovo").gameObject);
+        GameObject logo = Off(Label(uiRootObj, "CompanyLogo", "Logo").gameObject);
 
         IntroManager intro = Add<IntroManager>(Root("IntroManager"));
         intro.uiRoot = uiRoot;
