@@ -37,7 +37,6 @@ public class EconomyTests : GameTest
 
     static bool Tap(string path) { return Device.Tap(path); }
     static bool Tap(GameObject go) { return Device.Tap(go); }
-    static string Text(string path) { return Device.FindByPath(path).GetComponent<UILabel>().text; }
     static bool Shown(string path) { return Device.FindByPath(path).activeInHierarchy; }
     static float Y(string path) { return Device.FindByPath(path).transform.localPosition.y; }
     static int Mission(MissionType type, int level) { return User.missionData[(int)type][level]; }

@@ -43,6 +43,12 @@ public abstract class GameTest : IDisposable
         return StartToPlay();
     }
 
+    /// <summary>The text of the label at that path.</summary>
+    protected static string Text(string path)
+    {
+        return Device.FindByPath(path).GetComponent<UILabel>().text;
+    }
+
     public void Dispose()
     {
         PlayerLoop.ResetWorld();

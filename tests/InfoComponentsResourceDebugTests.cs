@@ -12,7 +12,6 @@ using static GameEventType;
 
 public class InfoComponentsResourceDebugTests : GameTest
 {
-    static string Text(string path) => Device.FindByPath(path).GetComponent<UILabel>().text;
     static string Clip(UnitController unit) => unit.unitAnimator.GetCurrentAnimatorClipInfo(0)[0].clip.name;
     static UnitController[] Miners(InGameManager game) => game.floorGroundConts.SelectMany(g => g.GetComponentsInChildren<UnitController>()).ToArray();
     static string[] Names(Transform t) => Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).name).ToArray();

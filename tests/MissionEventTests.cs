@@ -39,11 +39,6 @@ public class MissionEventTests : GameTest
         return gm.missionCompleteAlarm_UI.activeSelf ? gm.missionCompleteAlarm_UI.GetComponent<UILabel>().text : "off";
     }
 
-    static string Label(string path)
-    {
-        return Device.FindByPath(path).GetComponent<UILabel>().text;
-    }
-
     static EventData Ev(GameEventType type, int data0 = 0, float value = 0.5f)
     {
         return new EventData { eventType = type, data_0 = data0, value = value, time = 100f };
@@ -215,7 +210,7 @@ public class MissionEventTests : GameTest
         NoMarketEvent(em);
         float baseRate = gm.totalMiningCountPerSec[0];
         Draw(em, 10, Db.eventDatabase[11]);   // DiggingPower_UP +50%, 120 s
-        Assert.Equal("Miners Fired Up!", Label("EventGroup/EventBanner/TitleLabel"));
+        Assert.Equal("Miners Fired Up!", Text("EventGroup/EventBanner/TitleLabel"));
         Device.Step(0.5f);
         Assert.Equal(baseRate * 1.5f, gm.totalMiningCountPerSec[0], 4);
         Assert.Equal("02:00", em.eventTimeRemainTimeLabel.text);
@@ -336,8 +331,8 @@ public class MissionEventTests : GameTest
         Assert.True(Device.StepUntil(() => User.currentFloor == 20, 5f));
         Assert.Same(Db.floorEventDatabase[0], em.currentFloorEventData);   // forced at floor 20
         Assert.True(em.uiFloorGroup.activeInHierarchy);
-        Assert.Equal("864", Label("FloorGroup/CenterAnchor/RewardStoneLabel"));
-        Assert.Equal("-30%", Label("FloorGroup/CenterAnchor/DrillPowerLabel"));
+        Assert.Equal("864", Text("FloorGroup/CenterAnchor/RewardStoneLabel"));
+        Assert.Equal("-30%", Text("FloorGroup/CenterAnchor/DrillPowerLabel"));
         Assert.True(last.groundModel[(int)FloorEventType.Rock].activeSelf);
         Assert.Equal(amp - 0.3f, gm.totalAmp, 4);
 
@@ -394,7 +389,7 @@ public class MissionEventTests : GameTest
         foreach (FloorEventData f in Db.floorEventDatabase) f.forceFloor = -1;
         Db.floorEventDatabase[index].forceFloor = floor;
         em.CheckFloorEvent();
-        Assert.Equal(FMUtil.ToShortString(amount), Label("FloorGroup/CenterAnchor/RewardStoneLabel"));
+        Assert.Equal(FMUtil.ToShortString(amount), Text("FloorGroup/CenterAnchor/RewardStoneLabel"));
         ulong coin = User.coin, dia = User.dia, stone = User.stoneCounts[0];
         User.remainFloorEventTime = 0.01f;
         Device.Frame();

@@ -83,8 +83,8 @@ public class ShopVideoSaveTests : GameTest
         Device.Tap("TopRightAnchor/ShopButton");
         Assert.Equal(data.helpItemDatabase.Count + data.shopDatase.Count + data.packageDatase.Count,
             game.premiumShopMenu.itemRoot.childCount);
-        Assert.Equal("+50% 00:30:00", Device.FindByPath("ScrollView/Help_0/DescLabel").GetComponent<UILabel>().text);
-        Assert.Equal("$0.99", Device.FindByPath("ScrollView/Shop_0/BuyButton/PriceLabel").GetComponent<UILabel>().text);
+        Assert.Equal("+50% 00:30:00", Text("ScrollView/Help_0/DescLabel"));
+        Assert.Equal("$0.99", Text("ScrollView/Shop_0/BuyButton/PriceLabel"));
 
         // Help items: dia pays, each timer starts and the item works at once.
         Buy("Help_0");
@@ -98,7 +98,7 @@ public class ShopVideoSaveTests : GameTest
         Assert.Equal(1.1f, game.totalAmp, 4);
         Assert.Equal("90", game.diaLabel.text);
         Device.Step(1.1f);
-        Assert.StartsWith("+50% 00:29:5", Device.FindByPath("ScrollView/Help_0/DescLabel").GetComponent<UILabel>().text);
+        Assert.StartsWith("+50% 00:29:5", Text("ScrollView/Help_0/DescLabel"));
 
         // A dia pack goes to billing, which answers unpaid: nothing is granted.
         Buy("Shop_0");
