@@ -34,13 +34,18 @@ public abstract class GameTest : IDisposable
     /// <summary>A returning player who finished the tutorial, saved before the start (setUp may change it).</summary>
     protected static InGameManager StartReturningPlayer(Action<UserInfo> setUp = null)
     {
+        SaveReturningPlayer(setUp);
+        return StartToPlay();
+    }
+
+    protected static void SaveReturningPlayer(Action<UserInfo> setUp)
+    {
         PlayerLoop.ResetWorld();
         GameDataBase.GetInstance().Initialize();
         UserInfo user = new UserInfo();
         user.tutorialClearIndex = 5;
         if (setUp != null) setUp(user);
         user.SaveData();
-        return StartToPlay();
     }
 
     /// <summary>The text of the label at that path.</summary>

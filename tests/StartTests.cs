@@ -401,14 +401,7 @@ public class StartTests : GameTest
     [Fact]
     public void Restart_KeepsTheRunningMarketEvent()
     {
-        PlayerLoop.ResetWorld();
-        GameDataBase.GetInstance().Initialize();
-        UserInfo user = new UserInfo();
-        user.tutorialClearIndex = 5;
-        user.currentFloor = 6;
-        user.eventType = 5;
-        user.remainEventTime = 60f;
-        user.SaveData();
+        SaveReturningPlayer(u => { u.currentFloor = 6; u.eventType = 5; u.remainEventTime = 60f; });
         Device.Start();
         Assert.True(Device.StepUntil(() => InGameManager._instance != null, 20f));
         // A new event would be forced the moment the manager saw no event running.
