@@ -67,16 +67,31 @@ public static class Device
         }
     }
 
+    /// <summary>The object's step in a path: its name, or "Name#n" for the n-th (n > 1) of the
+    /// siblings of that name, in their order under the parent.</summary>
+    public static string StepName(Transform t)
+    {
+        int n = 0;
+        for (int i = 0; t.parent != null && i < t.parent.childCount; i++)
+        {
+            Transform sibling = t.parent.GetChild(i);
+            if (sibling.name == t.name) n++;
+            if (sibling == t) break;
+        }
+        return n > 1 ? t.name + "#" + n : t.name;
+    }
+
     public static string PathOf(GameObject go)
     {
-        StringBuilder sb = new StringBuilder(go.name);
+        StringBuilder sb = new StringBuilder(StepName(go.transform));
         for (Transform t = go.transform.parent; t != null; t = t.parent)
-            sb.Insert(0, t.name + "/");
+            sb.Insert(0, StepName(t) + "/");
         return sb.ToString();
     }
 
-    /// <summary>The object at "a/b/c": a full path from a scene root, or the end of one ("b/c").
-    /// Among several matches a full path wins, then an active object.</summary>
+    /// <summary>The object at "a/b/c": a full path from a scene root, or the end of one ("b/c"),
+    /// with "Name#n" for the n-th sibling of that name. Among several matches a full path wins,
+    /// then an active object.</summary>
     public static GameObject FindByPath(string path)
     {
         string[] steps = path.Trim().Trim('/').Split('/');
@@ -84,12 +99,12 @@ public static class Device
         int bestScore = -1;
         foreach (GameObject go in AllObjects())
         {
-            if (go.name != steps[steps.Length - 1]) continue;
+            if (!steps[steps.Length - 1].StartsWith(go.name, StringComparison.Ordinal)) continue;
             Transform t = go.transform;
             bool match = true;
             for (int i = steps.Length - 1; i >= 0; i--)
             {
-                if (t == null || t.name != steps[i]) { match = false; break; }
+                if (t == null || StepName(t) != steps[i]) { match = false; break; }
                 if (i > 0) t = t.parent;
             }
             if (!match) continue;

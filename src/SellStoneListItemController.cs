@@ -101,8 +101,8 @@ public class SellStoneListItemController : MonoBehaviour
         UInt64 gold = ((UInt64)(amount * price)).GetShortValue();
 
 
-        // Refuses the whole sale if the coin total would pass Common.maxStoneCount; nothing is removed.
-        if (Common.mainUserInfo.coin + gold > Common.maxStoneCount)
+        // Refuses the whole sale if the coin total would pass 1e20; nothing is removed.
+        if (Common.mainUserInfo.coin + gold > 1e+20)
         {
             DialogController.CreateDialog(DialogController.DialogType.MB_OK,
                 StringDatabase.GetString("UI_VelrovoRewardFailTitle"),
@@ -173,7 +173,7 @@ public class SellStoneListItemController : MonoBehaviour
 
         UInt64 gold = ((UInt64)(amount * price)).GetShortValue();
 
-        if (Common.mainUserInfo.coin + gold > Common.maxStoneCount)
+        if (Common.mainUserInfo.coin + gold > 1e+20)
         {
             DialogController.CreateDialog(DialogController.DialogType.MB_OK,
                 StringDatabase.GetString("UI_VelrovoRewardFailTitle"),

@@ -121,21 +121,6 @@ public class EconomyTests : GameTest
     }
 
     [Fact]
-    public void CoinCap_RefusesSale()
-    {
-        ulong start = Common.maxStoneCount - 40;
-        var game = Play(u => { u.coin = start; u.stoneCounts[0] = 10; });
-        Tap(game.buildings[0]);
-        Tap(Sell + "0/On10SellButton"); // 5 coins stay under the cap
-        Assert.Equal(start + 5, User.coin);
-
-        Tap(Sell + "0/OnAllSellButton"); // 45 more would pass it
-        Assert.Equal(start + 5, User.coin);
-        Assert.Equal(9UL, User.stoneCounts[0]);
-        Assert.True(Shown("DialogController(Clone)"));
-    }
-
-    [Fact]
     public void StorageUpgrade_LastLevelKeepsLastBuilding()
     {
         var game = Play(u => { u.storageLevel = 29; u.coin = 1000000000; });

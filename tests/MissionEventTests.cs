@@ -101,6 +101,17 @@ public class MissionEventTests : GameTest
         MissionManager.Instance.CheckDailyData(DailyMissionType.Distance);
         Assert.Equal(2, User.dailyMissionState);
         Assert.Equal("15", gm.diaLabel.text);
+
+        // A row other than the first, claimed through the path that the screen prints.
+        User.missionTotalMiningCount = 100;
+        MissionManager.Instance.CheckSingleMissionData(MissionType.TotalMiningCount);
+        MissionListItem mining = Item(gm, MissionType.TotalMiningCount);
+        string path = Device.PathOf(mining.rewardButton.gameObject);
+        Assert.EndsWith("Grid/MissionListItem(Clone)#6/RewardButton", path);
+        ulong coin = User.coin;
+        Assert.True(Device.Tap(path));
+        Assert.Equal(coin + 500, User.coin);
+        Assert.Equal("2", mining.missionLevel.text);
     }
 
     [Fact]
