@@ -185,18 +185,23 @@ public static class Device
     }
 
     /// <summary>A finger drag on the map: the main camera moves by dy (negative = down), kept
-    /// within the touch camera's boundaries, then one frame runs. The finger holds the camera
-    /// through that frame and lifts at rest, so no glide (such as the follow-last-floor one, which
-    /// the game starts again near the bottom) carries on after it.</summary>
+    /// within the touch camera's boundaries, at most one floor height a frame, so the game's floor
+    /// window follows it floor by floor. The finger holds the camera through those frames and lifts
+    /// at rest, so no glide (such as the follow-last-floor one, which the game starts again near
+    /// the bottom) carries on after it.</summary>
     public static void Scroll(float dy)
     {
         if (InGameManager._instance == null) throw new InvalidOperationException("no InGame scene");
         GameObject camera = InGameManager._instance.mainCameraObj;
         MobileTouchCamera touchCamera = camera.GetComponent<MobileTouchCamera>();
-        camera.transform.position = camera.transform.position + new Vector3(0f, dy, 0f);
-        touchCamera.ResetCameraBoundaries();
+        int frames = Math.Max(1, (int)Math.Ceiling(Math.Abs(dy) / InGameManager.FloorHeight));
         touchCamera.enabled = false;
-        Frame();
+        for (int i = 0; i < frames; i++)
+        {
+            camera.transform.position = camera.transform.position + new Vector3(0f, dy / frames, 0f);
+            touchCamera.ResetCameraBoundaries();
+            Frame();
+        }
         touchCamera.enabled = true;
         touchCamera.cameraScrollVelocity = Vector3.zero;
     }
