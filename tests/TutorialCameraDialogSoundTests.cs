@@ -153,16 +153,16 @@ public class TutorialCameraDialogSoundTests : GameTest
     }
 
     [Theory]
-    [InlineData(6, 7, 1, 3, 12)]     // down one floor: the top object moves to the bottom
-    [InlineData(14, 13, 1, 9, 18)]   // up one floor: the bottom object moves to the top
-    [InlineData(0, 4, 1, 0, 9)]      // pinned to floors 0-9 near the top
-    [InlineData(9, 1, 1, 0, 9)]      // and again when coming back up
-    public void FloorWindow_FollowsTheCameraFloor(int fromFloor, int toFloor, int floorsPerDrag, int first, int last)
+    [InlineData(6, 7, 3, 12)]     // down one floor: the top object moves to the bottom
+    [InlineData(14, 13, 9, 18)]   // up one floor: the bottom object moves to the top
+    [InlineData(0, 4, 0, 9)]      // pinned to floors 0-9 near the top
+    [InlineData(9, 1, 0, 9)]      // and again when coming back up
+    public void FloorWindow_FollowsTheCameraFloor(int fromFloor, int toFloor, int first, int last)
     {
         StartReturningPlayer(u => u.currentFloor = 40);
-        DragToFloor(4, 4);
-        DragToFloor(fromFloor, 20);
-        DragToFloor(toFloor, floorsPerDrag);
+        DragToFloor(4);
+        DragToFloor(fromFloor);
+        DragToFloor(toFloor);
         Assert.Equal(toFloor, (int)(-CameraY / InGameManager.FloorHeight));
         Assert.Equal(Floors(first, last), Window());
         Assert.Equal(Floors(first, last), Shown());
@@ -175,23 +175,19 @@ public class TutorialCameraDialogSoundTests : GameTest
         Device.Step(1f);
         Device.Tap("BottomAnchor/DownArrowButton");
         Device.Step(1f);
-        DragToFloor(0, 1);
+        DragToFloor(0);
         Device.Scroll(3f);
         Device.Frame();
         Assert.True(CameraY >= 0f);
         Assert.Equal(Floors(0, 5), Shown());
     }
 
-    /// <summary>Drags the camera to a floor, at most that many floors per drag (the drag itself
-    /// crosses them one a frame).</summary>
-    static void DragToFloor(int floor, int floorsPerDrag)
+    /// <summary>Drags the camera to a floor (the drag crosses the floors one a frame).</summary>
+    static void DragToFloor(int floor)
     {
         float target = -(floor * InGameManager.FloorHeight + 1f);
         while (CameraY != target)
-        {
-            float dy = Mathf.Clamp(target - CameraY, -floorsPerDrag * InGameManager.FloorHeight, floorsPerDrag * InGameManager.FloorHeight);
-            Device.Scroll(dy);
-        }
+            Device.Scroll(target - CameraY);
     }
 
     [Fact]
