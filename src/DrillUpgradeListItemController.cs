@@ -42,13 +42,7 @@ public class DrillUpgradeListItemController : MonoBehaviour
             valueLabel.text = "+" + (((DrillAmpData)data).addAmp * 100f).ToString("0.#") + "%";
 
         // A cost event raises the price (red) or lowers it (green).
-        float eventAddPerb = InGameManager._instance.eventManager.GetUpgradeDrillAddPerb();
-        if (eventAddPerb > 0)
-            upgradeCostLabel.color = Color.red;
-        else if (eventAddPerb < 0)
-            upgradeCostLabel.color = Color.green;
-        else
-            upgradeCostLabel.color = Color.white;
+        upgradeCostLabel.color = InGameManager._instance.eventManager.SetEventMark(null, GameEventType.UpgradeDrillCost_UP | GameEventType.UpgradeDrillCost_DOWN);
 
         if (Common.mainUserInfo.GetDrillLevel(type, data.index) >= data.maxUpgradeLevel)
             upgradeCostLabel.text = "[ff0000]MAX[-]";
