@@ -375,12 +375,7 @@ public class UserInfo
 	// Arrays are saved as comma-joined text, arrays of arrays with '|' between the rows.
 	static string JoinArray<T>(T[] array)
 	{
-		string[] texts = new string[array.Length];
-		for (int i = 0; i < array.Length; i++)
-		{
-			texts[i] = array[i].ToString();
-		}
-		return string.Join(",", texts);
+		return string.Join(",", array);
 	}
 
 	static string JoinArrays(int[][] arrays)
