@@ -1200,8 +1200,10 @@ public class InGameManager : MonoBehaviour
                 // The percent is split into two labels. Example: 45.678 shows "45" and ".68".
                 float percent = (float)((double)totalStoneCount / (double)maxStorageCount) * 100f;
 
+                // The fraction is capped at 0.99 so it never rounds up to read as a full unit.
+                float rearPercent = Mathf.Min(percent - (int)percent, 0.99f);
                 currentFrontStoragePerLabel.text = ((int)percent).ToString();
-                currentRearStoragePerLabel.text = (percent - (int)percent).ToString(".##");
+                currentRearStoragePerLabel.text = rearPercent.ToString(".##");
             }
 
             remainUpdateTime = 1;

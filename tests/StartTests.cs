@@ -292,6 +292,8 @@ public class StartTests : GameTest
             u.unitIndexInSlots[0] = 0;
             u.drillLevels[(int)DrillPartsType.Screw][0] = 10;
             u.stoneCounts[1] = 49;
+            u.stoneCounts[2] = 591;
+            u.storageLevel = 3;
         });
         Assert.False(game.newDrillBuyAlarm_UI.activeSelf);
         Device.Step(3f);
@@ -301,8 +303,10 @@ public class StartTests : GameTest
         Assert.Equal(49UL, stones[1]);
         Assert.Equal(1UL, Common.mainUserInfo.missionTotalMiningCount);
         Assert.Equal("1", game.totalStoneCounts[0].countLabel.text);
-        Assert.Equal(50UL, game.totalStoneCount);
-        Assert.Equal("10", game.currentFrontStoragePerLabel.text);
+        Assert.Equal(641UL, game.totalStoneCount);
+        // 641 of 1687 is 37.996%: the fraction is capped at .99, not rounded up to a whole 1.
+        Assert.Equal("37", game.currentFrontStoragePerLabel.text);
+        Assert.Equal(".99", game.currentRearStoragePerLabel.text);
 
         Assert.True(Device.StepUntil(() => stones[1] == 50, 3f));
         Device.Step(1.1f);
