@@ -126,11 +126,11 @@ public class DrillUpgradeMenuController : MonoBehaviour {
 
 			if(Common.mainUserInfo.GetDrillLevel(type, i) > 0) {
 				if(Common.mainUserInfo.GetEquipDrillParts(type) == data.index) {
-					item.transform.Find("BG").GetComponent<UISprite>().color = NGUIMath.HexToColor(0xDFFFE6);
+					item.transform.Find("BG").GetComponent<UISprite>().color = NGUIMath.HexToColor(0xDFFFE6FF);
 					item.GetComponent<DrillUpgradeListItemController>().equipGroup.SetActive(true);
 				} else {
 					//잠금해제.
-					item.transform.Find("BG").GetComponent<UISprite>().color = NGUIMath.HexToColor(0x5F80B2);
+					item.transform.Find("BG").GetComponent<UISprite>().color = NGUIMath.HexToColor(0x5F80B2FF);
 				}
 
 				item.transform.Find("OnUpgradeButton").gameObject.SetActive(true);
@@ -178,7 +178,7 @@ public class DrillUpgradeMenuController : MonoBehaviour {
 		if(GameManager.Instance.isTutorial == true) {	
 			GameManager.Instance.isAddTutorialEventButtonDrill = true;
 
-			InGameManager._instance.tutorialController.AddEventButtonList(2, base.gameObject.transform.Find("UpLayer/ScrollView/0/OnUpgradeButton").gameObject);
+			InGameManager._instance.tutorialController.AddEventButtonList(2, drillListItems[0].transform.Find("OnUpgradeButton").gameObject);
 			InGameManager._instance.tutorialController.AddEventButtonList(3, base.gameObject.transform.Find("UpLayer/CloseButton").gameObject);
 		}
 	}
@@ -231,11 +231,11 @@ public class DrillUpgradeMenuController : MonoBehaviour {
 			
 			if(Common.mainUserInfo.GetDrillLevel(selectedParts, i) > 0) {
 				if(Common.mainUserInfo.GetEquipDrillParts(selectedParts) == data.index) {
-					item.transform.Find("BG").GetComponent<UISprite>().color = NGUIMath.HexToColor(0xDFFFE6);
+					item.transform.Find("BG").GetComponent<UISprite>().color = NGUIMath.HexToColor(0xDFFFE6FF);
 					item.GetComponent<DrillUpgradeListItemController>().equipGroup.SetActive(true);
 				} else {
 					//잠금해제.
-					item.transform.Find("BG").GetComponent<UISprite>().color = NGUIMath.HexToColor(0x5F80B2);
+					item.transform.Find("BG").GetComponent<UISprite>().color = NGUIMath.HexToColor(0x5F80B2FF);
 				}
 				
 				item.transform.Find("OnUpgradeButton").gameObject.SetActive(true);
@@ -261,7 +261,7 @@ public class DrillUpgradeMenuController : MonoBehaviour {
 				}
 			}
 
-			drillListItems.Add(item.GetComponent<DrillUpgradeListItemController>());
+			drillListItems[i] = item.GetComponent<DrillUpgradeListItemController>();
 		}
 
 

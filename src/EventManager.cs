@@ -213,7 +213,7 @@ public class EventManager : MonoBehaviour {
         {
             // A cached entry is returned as-is unless this age test removes it, in which case a
             // fresh chest may be rolled.
-            if (currentChestDatas[floorIndex].createTime > Time.time + 30)
+            if (currentChestDatas[floorIndex].createTime + 30 < Time.time)
             {
                 currentChestDatas.Remove(floorIndex);
             }
@@ -232,7 +232,7 @@ public class EventManager : MonoBehaviour {
         {
             // A mound that has been fully mined out is also discarded here, so the next request
             // can roll a new one.
-            if (currentStoneMountDatas[floorIndex].createTime > Time.time + 30 || currentStoneMountDatas[floorIndex].currentDamage <= 0)
+            if (currentStoneMountDatas[floorIndex].createTime + 30 < Time.time || currentStoneMountDatas[floorIndex].currentDamage <= 0)
             {
                 currentStoneMountDatas.Remove(floorIndex);
             }
@@ -1193,7 +1193,8 @@ public class EventManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Returns the first table entry of the given type, or null if none exists.
+    /// Returns the first table entry of the given type, or null if none exists. The entry's table
+    /// index is saved as the running event, as a drawn event's is.
     /// </summary>
     EventData GetDebugEventData(GameEventType eventType)
     {
@@ -1201,6 +1202,7 @@ public class EventManager : MonoBehaviour {
         {
             if (GameDataBase.GetInstance().eventDatabase[i].eventType == eventType)
             {
+                Common.mainUserInfo.eventType = i;
                 return GameDataBase.GetInstance().eventDatabase[i];
             }
         }

@@ -206,11 +206,11 @@ public class InGameManager : MonoBehaviour
     /// <summary>
     /// 원 화면 가로
     /// </summary>
-    int oriWidth = 0;
+    static int oriWidth = 0;
     /// <summary>
     /// 원 화면 세로
     /// </summary>
-    int oriHeight = 0;
+    static int oriHeight = 0;
 
     public GameObject applyTextDialog;
     public GameObject topSelected;
@@ -2455,7 +2455,7 @@ public class InGameManager : MonoBehaviour
         {
             // A reward that would push gold past Common.maxStoneCount is refused before the ad is
             // shown.
-            if(Common.mainUserInfo.coin + GameDataBase.GetInstance().GetRewardVideoPrice() > Common.maxStoneCount)
+            if(Common.mainUserInfo.coin + showADRewardCoin > Common.maxStoneCount)
             {
                 DialogController.CreateDialog(DialogController.DialogType.MB_OK,
                         StringDatabase.GetString("UI_VelrovoRewardFailTitle"),

@@ -59,8 +59,9 @@ public class MissionManager : MonoBehaviour
 
 	public void CheckSingleMissionData(MissionType missionType )
 	{
-		int level = 0;
-		// The level to check is the first one whose entry is not yet marked above zero.
+		int level = -1;
+		// The level to check is the first one whose entry is not yet marked above zero. With none
+		// left, -1 has no table row, so nothing is checked.
 		for(int idx = 0; idx < Common.MaxMissionLevelCount; ++idx)
 		{
 			if( Common.mainUserInfo.missionData[(int)missionType][idx] <= 0 )
@@ -306,7 +307,8 @@ public class MissionManager : MonoBehaviour
 			}
 			break;
 		}
-		if( InGameManager._instance.missionController.gameObject.activeInHierarchy )
+		if( InGameManager._instance.missionController != null
+		    && InGameManager._instance.missionController.gameObject.activeInHierarchy )
 		{
 			InGameManager._instance.missionController.SetUI(false);
 		}

@@ -143,7 +143,7 @@ public class UnitController : MonoBehaviour
                         if (true == popupEffectCircle.activeInHierarchy)
                             remainPopupEffectTime = UnityEngine.Random.Range(2f, 4f);
                         else
-                            StonePopupBalloom(UnityEngine.Random.Range(0, endStoneIndex));
+                            StonePopupBalloom(UnityEngine.Random.Range(0, endStoneIndex + 1));
                     }
                 }
             }

@@ -399,6 +399,13 @@ public class EconomyTests : GameTest
         Device.Step(0.4f);
         Assert.Null(events.GetStoneMountData(19, false)); // next to the mounds on 18 and 11
         Assert.Null(events.GetStoneMountData(10, false));
+
+        // Past 30 seconds a cached chest or mound is dropped and its floor rolls anew.
+        events.apearBoxPerb = -1f;
+        events.apearStoneMountPerb = -1f;
+        Device.Step(30.5f);
+        Assert.Null(events.GetChestData(28, false));
+        Assert.Null(events.GetStoneMountData(18, false));
     }
 
     [Fact]

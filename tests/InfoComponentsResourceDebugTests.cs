@@ -153,7 +153,7 @@ public class InfoComponentsResourceDebugTests : GameTest
         GameObject balloon = miners.First(m => m.popupEffectCircle.activeSelf).popupEffectCircle;
         Device.Frame();
         Renderer stoneImage = balloon.transform.Find("StoneImage").GetComponent<MeshRenderer>();
-        Assert.Equal("Stone_0", stoneImage.materials[0].mainTexture.name);
+        Assert.Contains(stoneImage.materials[0].mainTexture.name, new[] { "Stone_0", "Stone_1" }); // one of the miner's two stones
         Assert.Equal(3100, balloon.GetComponent<MeshRenderer>().material.renderQueue);
         Assert.Equal(3100, stoneImage.material.renderQueue);
         Assert.True(Device.StepUntil(() => !balloon.activeSelf, 2.1f));

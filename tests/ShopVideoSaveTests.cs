@@ -197,15 +197,16 @@ public class ShopVideoSaveTests : GameTest
     }
 
     [Theory]
-    [InlineData(999900UL, false)]
-    [InlineData(999000UL, true)]
+    [InlineData(996000UL, false)]
+    [InlineData(994000UL, true)]
     public void GoldVideo_RefusesGoldPastTheCapBeforeTheAdAndAtPayout(ulong coin, bool offered)
     {
         ulong cap = Common.maxStoneCount;
         try
         {
             Play(u => u.coin = coin);
-            // coin + 300 (the price factor of floor 3) is checked before the ad, coin + 5000 at payout.
+            // coin + 5000 (the reward on floor 3) is checked before the ad, and again at payout
+            // after gold rose while the ad played.
             Common.maxStoneCount = 1000000;
 
             Device.Tap(GoldVideo);
@@ -213,10 +214,11 @@ public class ShopVideoSaveTests : GameTest
             {
                 Assert.Equal("Watch a video to get 5K gold?", Dialogs());
                 Device.Tap(Confirm);
+                User.coin += 2000;
                 Device.Step(2f);
             }
 
-            Assert.Equal(coin, User.coin);
+            Assert.Equal(coin + (offered ? 2000UL : 0UL), User.coin);
             Assert.Equal("You cannot hold any more Gold.", Dialogs());
         }
         finally

@@ -401,6 +401,9 @@ public class StartTests : GameTest
         // Tables rebuilt from the files, then raised once to the saved levels: 0.3 * 1.1^2, 10 * 1.1.
         Assert.Equal(0.363f, game.totalMiningCountPerSec[0], 3);
         Assert.Equal(11f * 1.1f, game.totalDrillPower, 3);
+        // The quality setting still scales the first launch's screen size.
+        Assert.Equal(720, Screen.width);
+        Assert.Equal(1280, Screen.height);
     }
     [Fact]
     public void Restart_KeepsTheRunningMarketEvent()

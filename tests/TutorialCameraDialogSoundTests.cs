@@ -54,6 +54,11 @@ public class TutorialCameraDialogSoundTests : GameTest
         Device.Key(KeyCode.Escape);
         Assert.Null(Dialog());
 
+        // The upgrade step highlights the Screw tab's first row, the one it upgrades.
+        Assert.True(PlayTutorialUntil(() => tutorial.tutoralButton.transform.Find("OnUpgradeButton") != null, 30f));
+        Assert.Equal(Text("UpLayer/ScrollView/0/OnUpgradeButton/CostLabel"),
+            tutorial.tutoralButton.transform.Find("OnUpgradeButton/CostLabel").GetComponent<UILabel>().text);
+
         // The drill run digs the first floor; the miner demo credits 20 coal; the storage steps sell it.
         Assert.True(PlayTutorialUntil(() => tutorial.show_unit_BG.activeSelf, 60f));
         Assert.Equal(1, Common.mainUserInfo.currentFloor);
