@@ -57,7 +57,7 @@ public static class Common
 
 	// Loads an asset from Resources, else from a patch file under the persistent data path, and
 	// returns null when neither has it. With isPool the asset is kept in ObjectPoolManager's pool
-	// (by file name), as patch files always are.
+	// (by its path), as patch files always are.
 	public static UnityEngine.Object ResourceLoad(string path, FileType fileType = FileType.prefab, bool isPool = false)
 	{
 		string patchFilePath = ResourcePath.PatchFileFullPathFromDisk + "/" + path;

@@ -54,14 +54,14 @@ public class GDPRController : MonoBehaviour {
 		bool isStartGDPR = false;
 
 		// Codes "none" and "UN" and the empty string all count as unknown, and an unknown country
-		// passes with no consent prompt. The empty check appears twice, so the second test adds
+		// is asked of the EU web server. The empty check appears twice, so the second test adds
 		// nothing.
 		if(Common.gdprCountryCode == "none" || Common.gdprCountryCode == "UN" || Common.gdprCountryCode == string.Empty || Common.gdprCountryCode == string.Empty )
 		{
 			if ( debugLabel.gameObject.activeInHierarchy )
 				debugLabel.text += "\nNone GDPR Country Code, Start Check EU Web Server : " + Common.gdprCountryCode;
 
-			PassGDPR();
+			StartCoroutine( CheckEUWebServer() );
 		}
 		else
 		{
@@ -82,8 +82,7 @@ public class GDPRController : MonoBehaviour {
 
 			if ( isStartGDPR )
 			{
-				// The EU flag is saved only here and at line 95. The unknown-code path at line 61
-				// leaves the stored flag and Common.isGDPRCountry as they were.
+				// The EU flag is saved here, in the else below, and by CheckEUWebServer for an unknown code.
 				Prefs.SetBoolean( PrefsKeys.is_GDPR_EU_Country, true );
 				Common.isGDPRCountry = true;
 

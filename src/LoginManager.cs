@@ -76,11 +76,13 @@ public class LoginManager : MonoBehaviour
             if (null != loadingObject)
                 loadingObject.SetActive(true);
 
-            // Handlers are subscribed after Connect is requested and on every call, so repeated
-            // calls add duplicate handlers and the listener may be notified more than once.
+            // Handlers are subscribed after Connect is requested, once: a repeated call replaces its
+            // own handlers rather than adding more.
             UM_GameServiceManager.Instance.Connect();
 
+            UM_GameServiceManager.OnPlayerConnected -= OnPlayerConnected;
             UM_GameServiceManager.OnPlayerConnected += OnPlayerConnected;
+            UM_GameServiceManager.OnPlayerDisconnected -= OnPlayerDisconnected;
             UM_GameServiceManager.OnPlayerDisconnected += OnPlayerDisconnected;
         }
         else
@@ -95,18 +97,18 @@ public class LoginManager : MonoBehaviour
         this.eventListenerObject = eventListenerObject;
         this.listenerFuncName = listenerFuncName;
 
-        // When not connected this ends the work here, and the else branch below calls EndLoginWork
-        // again; the second call finds the fields already cleared.
+        // When not connected, or offline, this ends the work here once; only a connected,
+        // reachable player is signed out.
         if (UM_GameServiceManager.Instance.ConnectionSate != UM_ConnectionState.CONNECTED || Application.internetReachability == NetworkReachability.NotReachable)
         {
             EndLoginWork();
         }
-
-        if (UM_GameServiceManager.Instance.ConnectionSate == UM_ConnectionState.CONNECTED)
+        else if (UM_GameServiceManager.Instance.ConnectionSate == UM_ConnectionState.CONNECTED)
         {
             if (null != loadingObject)
                 loadingObject.SetActive(true);
 
+            UM_GameServiceManager.OnPlayerDisconnected -= OnPlayerDisconnected;
             UM_GameServiceManager.OnPlayerDisconnected += OnPlayerDisconnected;
             UM_GameServiceManager.Instance.Disconnect();
         }

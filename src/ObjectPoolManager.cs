@@ -19,12 +19,12 @@ public class ObjectPoolManager : MonoBehaviour
     public static Object GetResource(string path, string fileName, FileType fileType = FileType.prefab)
     {
         Object outputComponent = null;
-        resourcePoolDatabase.TryGetValue(fileName, out outputComponent);
+        resourcePoolDatabase.TryGetValue(path + "/" + fileName, out outputComponent);
 
         if (null == outputComponent)
         {
             outputComponent = ResourceLoad(path + "/" + fileName, fileType);
-            resourcePoolDatabase[fileName] = outputComponent;
+            resourcePoolDatabase[path + "/" + fileName] = outputComponent;
         }
 
         return outputComponent;
@@ -43,12 +43,12 @@ public class ObjectPoolManager : MonoBehaviour
 
 	    AssetBundle cAssetBundle = null;
 
-        byte[] bytes;
+        byte[] bytes = null;
         if (Common.IsEncryptDir(full_path + filePath))
         {
             bytes = DecryptFile(full_path + filePath, cryptoProvider);
         }
-        else
+        else if (File.Exists(full_path + filePath))
         {
             FileStream file = File.Open(full_path + filePath, FileMode.Open);
 		    BinaryReader reader = new BinaryReader(file);

@@ -15,6 +15,7 @@ public class RenderFrontThanNGUI : MonoBehaviour
         var trans = transform;
         for (var i = 0; i < trans.childCount; i++)
         {
+            if (null == trans.GetChild(i).gameObject.GetComponent<Renderer>()) { continue; }
             trans.GetChild(i).gameObject.GetComponent<Renderer>().material.renderQueue = rQueue;
         }
     }

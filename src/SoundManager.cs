@@ -231,7 +231,7 @@ public class SoundManager : MonoBehaviour
     {
         
         // Runs each frame until both music and effect channel 0 hit 0. It relies on fadeTime
-        // starting near 0.
+        // starting near 0, and resets it for the next fade.
         while (bgmAudioSource.volume != 0 || sfxAudioSource[0].volume != 0)
         {
             float volume = Mathf.Lerp(this.bgmVolumeScale, 0, this.fadeTime / fadeOutTime);
@@ -247,6 +247,8 @@ public class SoundManager : MonoBehaviour
 
             yield return null; 
         }
+
+        this.fadeTime = 0;
     }
 
     public IEnumerator FadeInMasterVolume(float fadeInTime)
@@ -311,7 +313,7 @@ public class SoundManager : MonoBehaviour
         }		
 
         // Delayed or looping effects need Play with a delay, which replaces the channel's clip.
-        // One-shots can overlap on a channel without changing its clip.
+        // One-shots can overlap on a channel; the clip is set so the effect can be found by name.
         if (delayTime != 0 || loop)
         {
             this.sfxAudioSource[this.sfxAudioSouceSeek].volume = this.sfxVolumeScale;
@@ -325,6 +327,7 @@ public class SoundManager : MonoBehaviour
         }
         else
         {
+            this.sfxAudioSource[this.sfxAudioSouceSeek].clip = sfxs[sfxName];
             this.sfxAudioSource[this.sfxAudioSouceSeek].PlayOneShot(sfxs[sfxName], this.sfxVolumeScale);
         }
 

@@ -29,10 +29,10 @@ public class UIHelper : MonoBehaviour {
 		
 		// tweenereffect init;
 		UITweener[] uit = tweenerObjectRoot.GetComponents<UITweener>();
-		// Rewinds, then plays forward, so the tween runs from its start.
+		// Plays forward, then rewinds, so the tween runs from its start whichever way it last played.
 		foreach(UITweener u in uit) {			
-			u.ResetToBeginning();
 			u.PlayForward();
+			u.ResetToBeginning();
 			u.enabled = true;
 		}
 		

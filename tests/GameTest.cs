@@ -15,7 +15,8 @@ public abstract class GameTest : IDisposable
         dataPath = Path.Combine(Path.GetTempPath(), "minegame-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dataPath);
         Environment.SetEnvironmentVariable("GAME_DEVICE_LANGUAGE", null);
-        Environment.SetEnvironmentVariable("GAME_COUNTRY_CODE", null);
+        // A known country outside the EU list; with none the EU check runs, and it fails here.
+        Environment.SetEnvironmentVariable("GAME_COUNTRY_CODE", "us");
         Common.isGameRestart = false;
         Common.showAdsGameOffTime = 0;
         Common.isStartTutorialCreateChest = false;

@@ -196,6 +196,15 @@ public class InfoComponentsResourceDebugTests : GameTest
         Assert.Equal(new Vector3(1.1f, 1.1f, 1f), grid.GetChild(0).localScale);
         Assert.Equal(new Vector3(1.1f, 1.1f, 1f), grid.GetChild(1).localScale);
         Assert.Equal(0.5f, grid.GetChild(1).GetComponentInChildren<UITexture>().color.r, 3);
+
+        // A tweener last played in reverse is played again from its start.
+        TweenScale tween = new GameObject("Tween").AddComponent<TweenScale>();
+        tween.to = new Vector3(2f, 2f, 2f);
+        tween.PlayReverse();
+        Device.Frame();
+        UIHelper.IsPlayingTweener(tween.gameObject);
+        Device.Step(0.5f);
+        Assert.InRange(tween.transform.localScale.x, 1.3f, 1.7f);
     }
 
     // A hit by a moving body (as physics would report it) flashes the stone mound red three times.
@@ -232,7 +241,7 @@ public class InfoComponentsResourceDebugTests : GameTest
     {
         StartReturningPlayer();
         Device.Tap("TopRightAnchor/InfoButton");
-        // The panel's rows came from Resources through the pool (by file name).
+        // The panel's rows came from Resources through the pool (by path).
         UnityEngine.Object row = ObjectPoolManager.GetResource("Prefabs/UI", "InfoStoneCount");
         Assert.Same(Resources.Load("Prefabs/UI/InfoStoneCount"), row);
         Assert.Same(row, Common.ResourceLoad("Prefabs/UI/InfoStoneCount", FileType.prefab, true));
@@ -244,6 +253,10 @@ public class InfoComponentsResourceDebugTests : GameTest
         TextAsset patch = Common.ResourceLoad("Patch/Extra") as TextAsset;
         Assert.Equal(bytes, patch.bytes);
         Assert.Same(patch, Common.ResourceLoad("Patch/Extra", FileType.prefab, true));
+        byte[] other = Encoding.UTF8.GetBytes("other folder's table");
+        Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Other"));
+        File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "Other", "Extra"), other);
+        Assert.Equal(other, (Common.ResourceLoad("Other/Extra", FileType.prefab, true) as TextAsset).bytes);
         Assert.Null(Common.ResourceLoad("Patch/Missing", FileType.prefab, true));
     }
 

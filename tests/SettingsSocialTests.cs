@@ -264,6 +264,13 @@ public class SettingsSocialTests : GameTest
         Assert.False(game.loadingUI.activeSelf);
         Device.Step(0.5f);
         Assert.Equal(6, listener.loginTold);
+
+        // Offline sign-out: the request ends once, the overlay goes and the player stays signed in.
+        login.LogOut(game.loadingUI, listener.gameObject, "OnLoginDone");
+        Device.Step(0.5f);
+        Assert.False(game.loadingUI.activeSelf);
+        Assert.Equal(7, listener.loginTold);
+        Assert.Equal(UM_ConnectionState.CONNECTED, service.ConnectionSate);
     }
 
     [Fact]

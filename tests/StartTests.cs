@@ -71,7 +71,7 @@ public class StartTests : GameTest
     [Fact]
     public void KoreanPrivacy_NeedsBothItemsAndIsSavedOnce()
     {
-        SetConsentSettings("Korean", null);
+        SetConsentSettings("Korean", "us");
         InGameManager game = StartUntil(g => g.applyTextDialog.activeInHierarchy);
         Device.Tap("ApplyTextDialog/TopButton");
         Assert.True(game.topSelected.activeSelf);
@@ -96,8 +96,8 @@ public class StartTests : GameTest
     [Theory]
     [InlineData("DE", true, 1)]   // the list matches without case
     [InlineData("us", false, 0)]  // a known code outside the list: saved as not EU
-    [InlineData("UN", false, -1)] // unknown: passes, nothing saved
-    public void GdprCountry_PanelOnlyForListedCodes(string code, bool panel, int savedEuFlag)
+    [InlineData("UN", true, 1)]   // unknown: the EU check server isn't here, and a failed check counts as EU
+    public void GdprCountry_PanelForListedCodesAndFailedEuCheck(string code, bool panel, int savedEuFlag)
     {
         SetConsentSettings(null, code);
         InGameManager game = StartUntil(g => g.sceneState == SceneState.Play || g.gdprController.introGDPRCheckObject.activeInHierarchy);

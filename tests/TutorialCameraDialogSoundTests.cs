@@ -338,5 +338,18 @@ public class TutorialCameraDialogSoundTests : GameTest
         sound.PlaySFX("sys_button", 0f, false, 1f);
         sound.PlaySFX("no_such_sound");
         Assert.Single(PlayingChannels());
+
+        // A one-shot is found and stopped by its name.
+        Assert.True(sound.IsPlayingSFX("sys_button"));
+        sound.StopSFX("sys_button");
+        Assert.Empty(PlayingChannels());
+
+        // A master fade-out leaves the next fade-in to start from silence.
+        sound.StartCoroutine(sound.FadeOutMasterVolume(0.5f));
+        Device.Step(1f);
+        Assert.Equal(0f, Music().volume);
+        sound.StartCoroutine(sound.FadeInMasterVolume(1f));
+        Device.Step(0.1f);
+        Assert.InRange(Music().volume, 0f, 0.1f);
     }
 }
