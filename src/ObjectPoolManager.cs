@@ -19,12 +19,13 @@ public class ObjectPoolManager : MonoBehaviour
     public static Object GetResource(string path, string fileName, FileType fileType = FileType.prefab)
     {
         Object outputComponent = null;
-        resourcePoolDatabase.TryGetValue(path + "/" + fileName, out outputComponent);
+        string filePath = path + "/" + fileName;
+        resourcePoolDatabase.TryGetValue(filePath, out outputComponent);
 
         if (null == outputComponent)
         {
-            outputComponent = ResourceLoad(path + "/" + fileName, fileType);
-            resourcePoolDatabase[path + "/" + fileName] = outputComponent;
+            outputComponent = ResourceLoad(filePath, fileType);
+            resourcePoolDatabase[filePath] = outputComponent;
         }
 
         return outputComponent;
