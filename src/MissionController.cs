@@ -515,15 +515,15 @@ public class MissionListItem : MonoBehaviour
     public string GetStringTime(double timeValue)
     {
         float seconds, minutes, hours, day;
-        // day is worked out but not used. The formatted string only shows hours modulo 24, so
-        // 90000 seconds is shown as "01h 00m 00s".
+        // Hours are shown modulo 24, with the days in front from one day on, so 90000 seconds is
+        // shown as "1d 01h 00m 00s".
         day = (int)(timeValue / (24 * 3600));
 
         hours = (int)(timeValue / 3600) % 24;
         minutes = (int)(timeValue % 3600) / 60;
         seconds = (int)((timeValue % 3600) % 60);
 
-        return string.Format("{0:00}h {1:00}m {2:00}s", hours, minutes, seconds);
+        return string.Format(day > 0 ? "{3}d {0:00}h {1:00}m {2:00}s" : "{0:00}h {1:00}m {2:00}s", hours, minutes, seconds, day);
     }
 
     public void CoinEffect(GameObject parentObj, float startSpeed, MissionRewardType type)
@@ -923,7 +923,7 @@ public class DailyMissionItem : MonoBehaviour
         minutes = (int)(timeValue % 3600) / 60;
         seconds = (int)((timeValue % 3600) % 60);
 
-        return string.Format("{0:00}h {1:00}m {2:00}s", hours, minutes, seconds);
+        return string.Format(day > 0 ? "{3}d {0:00}h {1:00}m {2:00}s" : "{0:00}h {1:00}m {2:00}s", hours, minutes, seconds, day);
     }
 
     public void CoinEffect(GameObject parentObj, float startSpeed, MissionRewardType type)
