@@ -68,7 +68,7 @@ public class DialogController : MonoBehaviour {
 		// The instance is parented under "UI Root" so that it draws in front of the rest of the
 		// interface. The prefab's dialogType is set before cloning so the copy starts with the
 		// right type.
-		prefabObj = Instantiate( prefabObj, uiRoot.transform) as GameObject;
+		prefabObj = Instantiate( prefabObj, uiRoot.transform);
 		prefabObj.GetComponent<DialogController>().OpenDialog( dialogType, title, context, confirmCallback, cancelCallback, confirmButtonName, isExitGame, cancelButtonName );
 	}
 	
@@ -84,7 +84,7 @@ public class DialogController : MonoBehaviour {
 		
 		// 제일 앞으로 오려면 부모로 한번 보낸 다음에 넣어야함.
 		prefabObj.GetComponent<DialogController>().dialogType = dialogType;
-		prefabObj = Instantiate( prefabObj, uiRoot.transform) as GameObject;
+		prefabObj = Instantiate( prefabObj, uiRoot.transform);
 		prefabObj.GetComponent<DialogController>().OpenDialog( dialogType, title, context, confirmCallback, cancelCallback, string.Empty, false, string.Empty );
 	}
 	

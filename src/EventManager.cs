@@ -427,7 +427,7 @@ public class EventManager : MonoBehaviour {
         // Base 10 with plusRate 0.1 at floor 3 gives 10, then 11, then 12.
         for (int i = 1; i < Common.mainUserInfo.currentFloor; ++i )
         {
-            floorRewardCount += (ulong)((double)floorRewardCount * currentFloorEventData.plusRate);
+            floorRewardCount += (ulong)(floorRewardCount * currentFloorEventData.plusRate);
 
             // Once the running total passes 10^14, it is pinned to 10^15 and compounding stops,
             // which keeps the ulong from growing without limit on deep floors.

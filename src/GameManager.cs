@@ -50,7 +50,7 @@ public class GameManager : MonoBehaviour
 		showedInterstitialAdCount = 0;
 		// Init order matters: data and prefs are loaded before the user info, and the user info
 		// before the language and string tables.
-		Screen.sleepTimeout = (int) SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 		Prefs.Initialize();
 		GameDataBase.GetInstance().Initialize();

@@ -524,15 +524,15 @@ public class InGameManager : MonoBehaviour
         // Durability grows by groundDurIncRate for each floor, truncated at every step. Example:
         // base 100 at rate 0.1 gives 110, 121, 133 by floor 3. OnAddFloor applies the same step,
         // so the two must use the same formula.
-        maxCurrentFloorDur = (ulong)GameDataBase.GetInstance().groundDur;
+        maxCurrentFloorDur = GameDataBase.GetInstance().groundDur;
         for (int i = 0; i < Common.mainUserInfo.currentFloor; i++)
         {
-            maxCurrentFloorDur += (ulong)((double)maxCurrentFloorDur * GameDataBase.GetInstance().groundDurIncRate);
+            maxCurrentFloorDur += (ulong)(maxCurrentFloorDur * GameDataBase.GetInstance().groundDurIncRate);
         }
 
         if (Common.mainUserInfo.currentFloor < GameDataBase.GetInstance().customFloorDurDatabase.Count)
         {
-            customMaxCurrentFloorDur = (ulong)GameDataBase.GetInstance().customFloorDurDatabase[Common.mainUserInfo.currentFloor].durability;
+            customMaxCurrentFloorDur = GameDataBase.GetInstance().customFloorDurDatabase[Common.mainUserInfo.currentFloor].durability;
 
             // A zero remainder means no floor is in progress, so it starts full. A saved partial
             // value is kept.
@@ -552,16 +552,16 @@ public class InGameManager : MonoBehaviour
 
         // Storage capacity and upgrade cost compound per storage level in the same truncating way
         // as durability.
-        maxStorageCount = (ulong)GameDataBase.GetInstance().storageSize;
+        maxStorageCount = GameDataBase.GetInstance().storageSize;
         for (int i = 0; i < Common.mainUserInfo.storageLevel; i++)
         {
-            maxStorageCount += (ulong)((double)maxStorageCount * GameDataBase.GetInstance().storageIncRate);
+            maxStorageCount += (ulong)(maxStorageCount * GameDataBase.GetInstance().storageIncRate);
         }
 
-        upgradeStorageCost = (ulong)GameDataBase.GetInstance().storageCost;
+        upgradeStorageCost = GameDataBase.GetInstance().storageCost;
         for (int i = 0; i < Common.mainUserInfo.storageLevel; i++)
         {
-            upgradeStorageCost += (ulong)((double)upgradeStorageCost * GameDataBase.GetInstance().storageCostIncRate);
+            upgradeStorageCost += (ulong)(upgradeStorageCost * GameDataBase.GetInstance().storageCostIncRate);
         }
 
         chestOpenCoinEffect.SetActive(false);
@@ -704,7 +704,7 @@ public class InGameManager : MonoBehaviour
                     for (int i = 0; i < MaxRenderFloorCount; i++)
                     {
                         GameObject obj = (GameObject)Common.ResourceLoad("Prefabs/Objects/Ground", FileType.prefab);
-                        obj = Instantiate(obj, mapGroupTrans) as GameObject;
+                        obj = Instantiate(obj, mapGroupTrans);
 
                         CaveGroundController contoller = obj.GetComponent<CaveGroundController>();
                         contoller.Initialize();
@@ -1778,11 +1778,11 @@ public class InGameManager : MonoBehaviour
 
         // Computed durability grows on every floor, even while custom values are in use, so deeper
         // floors continue from the right base.
-        maxCurrentFloorDur += (ulong)((double)maxCurrentFloorDur * GameDataBase.GetInstance().groundDurIncRate);
+        maxCurrentFloorDur += (ulong)(maxCurrentFloorDur * GameDataBase.GetInstance().groundDurIncRate);
 
         if (Common.mainUserInfo.currentFloor < GameDataBase.GetInstance().customFloorDurDatabase.Count)
         {
-            customMaxCurrentFloorDur = (ulong)GameDataBase.GetInstance().customFloorDurDatabase[Common.mainUserInfo.currentFloor].durability;
+            customMaxCurrentFloorDur = GameDataBase.GetInstance().customFloorDurDatabase[Common.mainUserInfo.currentFloor].durability;
             Common.mainUserInfo.remainFloorDur = customMaxCurrentFloorDur;
         }
         else

@@ -419,12 +419,12 @@ public class MissionListItem : MonoBehaviour
             // Worked example: previous target 100, this target 300, current value 200 gives
             // (200-100)/(300-100) = 0.5. The result can be negative or above 1, and it divides by
             // zero if both targets are equal.
-            gageValue = (float)(((float)currentValue - (float)beforMissionData.value) / ((float)missionData.value - (float)beforMissionData.value));       
+            gageValue = ((float)currentValue - (float)beforMissionData.value) / ((float)missionData.value - (float)beforMissionData.value);       
         }
         else
         {
             // If missionData.value is 0, this division gives infinity or NaN.
-            gageValue = (float)(((float)currentValue) / ((float)missionData.value));
+            gageValue = ((float)currentValue) / ((float)missionData.value);
         }
 
         gage.fillAmount = gageValue;
@@ -539,7 +539,7 @@ public class MissionListItem : MonoBehaviour
         {
             if (buttonCoinEffect == null)
             {
-                buttonCoinEffect = (GameObject)GameObject.Instantiate(InGameManager._instance.chestOpenInMenuCoinEffect, Vector3.zero, Quaternion.identity, parentObj.transform);
+                buttonCoinEffect = GameObject.Instantiate(InGameManager._instance.chestOpenInMenuCoinEffect, Vector3.zero, Quaternion.identity, parentObj.transform);
             }
             else
             {
@@ -579,7 +579,7 @@ public class MissionListItem : MonoBehaviour
         {
             if (buttonDiaEffect == null)
             {
-                buttonDiaEffect = (GameObject)GameObject.Instantiate(InGameManager._instance.chestOpenInMenuDiaEffect, Vector3.zero, Quaternion.identity, parentObj.transform);
+                buttonDiaEffect = GameObject.Instantiate(InGameManager._instance.chestOpenInMenuDiaEffect, Vector3.zero, Quaternion.identity, parentObj.transform);
             }
             else
             {
@@ -707,8 +707,8 @@ public class DailyMissionItem : MonoBehaviour
                 subDesc = Common.mainUserInfo.dailyMissionSuccessValue.ToString("#,##0");
                 // Progress runs from the starting value to the target. For example, start 1000,
                 // target 2000 and now 1500 gives 0.5.
-                gageValue = (float)(((float)InGameManager._instance.missionTotalDrillPower - (float)Common.mainUserInfo.dailyMissionSuccessDefaultValue) 
-                    / ((float)Common.mainUserInfo.dailyMissionSuccessValue - (float)Common.mainUserInfo.dailyMissionSuccessDefaultValue));
+                gageValue = (InGameManager._instance.missionTotalDrillPower - (float)Common.mainUserInfo.dailyMissionSuccessDefaultValue) 
+                    / ((float)Common.mainUserInfo.dailyMissionSuccessValue - (float)Common.mainUserInfo.dailyMissionSuccessDefaultValue);
                 gage.fillAmount = gageValue;
 
                 temp = 0f;
@@ -728,8 +728,8 @@ public class DailyMissionItem : MonoBehaviour
                 break;            
             case DailyMissionType.PlayTime:
                 subDesc = GetStringTime(Common.mainUserInfo.dailyMissionSuccessValueTime);
-                gageValue = (float)(((float)Common.mainUserInfo.totalPlayTime - (float)Common.mainUserInfo.dailyMissionSuccessValueDefaultTime)
-                    / ((float)Common.mainUserInfo.dailyMissionSuccessValueTime - (float)Common.mainUserInfo.dailyMissionSuccessValueDefaultTime));
+                gageValue = ((float)Common.mainUserInfo.totalPlayTime - (float)Common.mainUserInfo.dailyMissionSuccessValueDefaultTime)
+                    / ((float)Common.mainUserInfo.dailyMissionSuccessValueTime - (float)Common.mainUserInfo.dailyMissionSuccessValueDefaultTime);
                 gage.fillAmount = gageValue;
 
                 temp = 0f;
@@ -749,8 +749,8 @@ public class DailyMissionItem : MonoBehaviour
                 break;       
             case DailyMissionType.Distance:
                 subDesc = Common.mainUserInfo.dailyMissionSuccessValue.ToString("#,##0");
-                gageValue = (float)(((float)Common.mainUserInfo.currentFloor - (float)Common.mainUserInfo.dailyMissionSuccessDefaultValue) 
-                    / ((float)Common.mainUserInfo.dailyMissionSuccessValue - (float)Common.mainUserInfo.dailyMissionSuccessDefaultValue));
+                gageValue = ((float)Common.mainUserInfo.currentFloor - (float)Common.mainUserInfo.dailyMissionSuccessDefaultValue) 
+                    / ((float)Common.mainUserInfo.dailyMissionSuccessValue - (float)Common.mainUserInfo.dailyMissionSuccessDefaultValue);
                 gage.fillAmount = gageValue;
 
                 temp = 0f;
@@ -773,8 +773,8 @@ public class DailyMissionItem : MonoBehaviour
                 // For these types dailyMissionSuccessValue counts what is still left and
                 // DefaultValue is the total. For example, total 10 with 4 left gives (10-4)/10 =
                 // 0.6. A total of 0 divides by zero.
-                gageValue = (float)(((float)(Common.mainUserInfo.dailyMissionSuccessDefaultValue - Common.mainUserInfo.dailyMissionSuccessValue)) 
-                    / (float)Common.mainUserInfo.dailyMissionSuccessDefaultValue);
+                gageValue = ((float)(Common.mainUserInfo.dailyMissionSuccessDefaultValue - Common.mainUserInfo.dailyMissionSuccessValue)) 
+                    / (float)Common.mainUserInfo.dailyMissionSuccessDefaultValue;
                 gage.fillAmount = gageValue;
 
                 temp = 0f;
@@ -795,8 +795,8 @@ public class DailyMissionItem : MonoBehaviour
                 break;
             case DailyMissionType.MiningCount:
                 subDesc = Common.mainUserInfo.dailyMissionSuccessDefaultValue.ToShortString();
-                gageValue = (float)(((float)(Common.mainUserInfo.dailyMissionSuccessDefaultValue - Common.mainUserInfo.dailyMissionSuccessValue)) 
-                    / (float)Common.mainUserInfo.dailyMissionSuccessDefaultValue);
+                gageValue = ((float)(Common.mainUserInfo.dailyMissionSuccessDefaultValue - Common.mainUserInfo.dailyMissionSuccessValue)) 
+                    / (float)Common.mainUserInfo.dailyMissionSuccessDefaultValue;
                 gage.fillAmount = gageValue;
 
                 temp = 0f;
@@ -816,8 +816,8 @@ public class DailyMissionItem : MonoBehaviour
                 break;
             case DailyMissionType.Sales:
                 subDesc = Common.mainUserInfo.dailyMissionSuccessDefaultValue.ToShortString();
-                gageValue = (float)(((float)(Common.mainUserInfo.dailyMissionSuccessDefaultValue - Common.mainUserInfo.dailyMissionSuccessValue)) 
-                    / (float)Common.mainUserInfo.dailyMissionSuccessDefaultValue);
+                gageValue = ((float)(Common.mainUserInfo.dailyMissionSuccessDefaultValue - Common.mainUserInfo.dailyMissionSuccessValue)) 
+                    / (float)Common.mainUserInfo.dailyMissionSuccessDefaultValue;
                 gage.fillAmount = gageValue;
 
                 temp = 0f;
@@ -837,8 +837,8 @@ public class DailyMissionItem : MonoBehaviour
                 break;
             case DailyMissionType.UnitUpgrade:
                 subDesc = Common.mainUserInfo.dailyMissionSuccessDefaultValue.ToString("#,##0");
-                gageValue = (float)(((float)(Common.mainUserInfo.dailyMissionSuccessDefaultValue - Common.mainUserInfo.dailyMissionSuccessValue)) 
-                    / (float)Common.mainUserInfo.dailyMissionSuccessDefaultValue);
+                gageValue = ((float)(Common.mainUserInfo.dailyMissionSuccessDefaultValue - Common.mainUserInfo.dailyMissionSuccessValue)) 
+                    / (float)Common.mainUserInfo.dailyMissionSuccessDefaultValue;
                 gage.fillAmount = gageValue;
 
                 temp = 0f;
@@ -947,7 +947,7 @@ public class DailyMissionItem : MonoBehaviour
 
             if (buttonCoinEffect == null)
             {
-                buttonCoinEffect = (GameObject)GameObject.Instantiate(InGameManager._instance.chestOpenInMenuCoinEffect, Vector3.zero, Quaternion.identity, parentObj.transform);
+                buttonCoinEffect = GameObject.Instantiate(InGameManager._instance.chestOpenInMenuCoinEffect, Vector3.zero, Quaternion.identity, parentObj.transform);
             }
 
             buttonCoinEffect.transform.position = parentObj.transform.position;
@@ -987,7 +987,7 @@ public class DailyMissionItem : MonoBehaviour
 
             if (buttonDiaEffect == null)
             {
-                buttonDiaEffect = (GameObject)GameObject.Instantiate(InGameManager._instance.chestOpenInMenuDiaEffect, Vector3.zero, Quaternion.identity, parentObj.transform);
+                buttonDiaEffect = GameObject.Instantiate(InGameManager._instance.chestOpenInMenuDiaEffect, Vector3.zero, Quaternion.identity, parentObj.transform);
             }
 
             buttonDiaEffect.transform.position = parentObj.transform.position;

@@ -85,7 +85,7 @@ public class ObjectPoolManager : MonoBehaviour
 
     public static void InitializeCryptoProvider()
     {
-        if (null != (object)cryptoProvider) return;
+        if (null != cryptoProvider) return;
 
         cryptoProvider = new DESCryptoServiceProvider();
 

@@ -40,7 +40,7 @@ public class PremiumShopMenuController : MonoBehaviour
     void AddItemRow(string rowName)
     {
         GameObject prefab = Common.ResourceLoad("Prefabs/UI/PremiumShopListItem", FileType.prefab, true) as GameObject;
-        GameObject row = Instantiate(prefab, itemRoot) as GameObject;
+        GameObject row = Instantiate(prefab, itemRoot);
         row.name = rowName;
         row.transform.localScale = Vector3.one;
         row.transform.localPosition = new Vector3(0, itemRows.Count * -125f, 0);

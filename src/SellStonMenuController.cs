@@ -27,7 +27,7 @@ public class SellStonMenuController : MonoBehaviour
             GameObject prefab = Common.ResourceLoad("Prefabs/UI/SellStoneListItem", FileType.prefab, true) as GameObject;
             for (int i = 0; i < stoneDatas.Count; i++)
             {
-                GameObject item = Instantiate(prefab, scrollView) as GameObject;
+                GameObject item = Instantiate(prefab, scrollView);
                 item.name = i.ToString();
                 item.transform.localScale = Vector3.one;
                 item.transform.localPosition = new Vector3(0, i * -110f, 0);
@@ -140,8 +140,8 @@ public class SellStonMenuController : MonoBehaviour
         Common.mainUserInfo.UseCoin(ingameManager.upgradeStorageCost, "UpgradeStorage");
         Common.mainUserInfo.storageLevel++;
 
-        ingameManager.maxStorageCount += (ulong)((double)ingameManager.maxStorageCount * GameDataBase.GetInstance().storageIncRate);
-        ingameManager.upgradeStorageCost += (ulong)((double)ingameManager.upgradeStorageCost * GameDataBase.GetInstance().storageCostIncRate);
+        ingameManager.maxStorageCount += (ulong)(ingameManager.maxStorageCount * GameDataBase.GetInstance().storageIncRate);
+        ingameManager.upgradeStorageCost += (ulong)(ingameManager.upgradeStorageCost * GameDataBase.GetInstance().storageCostIncRate);
 
         ingameManager.OnChangeBuilding();
         ingameManager.OnUpdateDiaGold();

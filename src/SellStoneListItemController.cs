@@ -45,7 +45,7 @@ public class SellStoneListItemController : MonoBehaviour
         // sell button.
         UInt64 sellAmount = (UInt64)(Common.mainUserInfo.stoneCounts[stoneData.index] * 0.1f);
         // stoneType is used as an index into rareBGs, so every type needs a matching entry.
-        rareBGs[(int)stoneData.stoneType].SetActive(true);
+        rareBGs[stoneData.stoneType].SetActive(true);
         stoneCountLabel.text = allSellAmount > 0 ? allSellAmount.ToShortString() : "0";
 
         allSellButton.isEnabled = allSellAmount == 0 ? false : true;

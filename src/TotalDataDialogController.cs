@@ -51,20 +51,20 @@ public class TotalDataDialogController : MonoBehaviour {
 	}
 
 	void OnEnable() {
-		lastUpdateTime = (float)0.0f;
+		lastUpdateTime = 0.0f;
 	}
 	
 	void Update()
 	{
 		lastUpdateTime -= Time.deltaTime;
-		if (lastUpdateTime <= (float)0.0f) {
+		if (lastUpdateTime <= 0.0f) {
 			// 총높이 
 			totalFloorLB.text = InGameManager._instance.currentUnderDistanceDotFrontLabel.text + InGameManager._instance.currentUnderDistanceDotRearLabel.text + " KM";
 
 			string eventString = "";
 			// NGUI color tags show the event bonus by its sign: green when positive, red when
 			// negative, white when zero.
-			float eventValue = (float)InGameManager._instance.eventManager.GetMinningAddPerb();
+			float eventValue = InGameManager._instance.eventManager.GetMinningAddPerb();
 			if(eventValue > 0f)
 			{
 				eventString = "[00ff00]";
@@ -134,7 +134,7 @@ public class TotalDataDialogController : MonoBehaviour {
 				countLabel.text = Assets.Scripts.Util.FMUtil.ToShortStringFloat((fCountPerSec[i]*Common.mainUserInfo.currentFloor),5);
 
 				// The digging event sets the color of every stone row the same way.
-				eventValue = (float)InGameManager._instance.eventManager.GetDiggingAddPerb();
+				eventValue = InGameManager._instance.eventManager.GetDiggingAddPerb();
 				if(eventValue > 0f)
 				{
 					countLabel.color = Color.green;

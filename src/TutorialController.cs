@@ -271,7 +271,7 @@ public class TutorialController : MonoBehaviour {
 					InGameManager._instance.drillMenu.GetComponent<DrillUpgradeMenuController>().SetTutorialBGItem(true, DrillPartsType.Size);
 
 					GameObject target = InGameManager._instance.drillMenu.GetComponent<DrillUpgradeMenuController>().tabButtons[2];
-					eventButton_UI = (GameObject)Instantiate(target, Vector3.zero, Quaternion.identity, tutoralButton.transform); 
+					eventButton_UI = Instantiate(target, Vector3.zero, Quaternion.identity, tutoralButton.transform); 
 					eventButton_UI.transform.position = target.transform.position;
 					eventButton_UI.GetComponent<BoxCollider>().enabled = false;
 					eventButton_UI.name = eventButton_UI.name.Replace("(Clone)", string.Empty);
@@ -281,7 +281,7 @@ public class TutorialController : MonoBehaviour {
 					InGameManager._instance.drillMenu.GetComponent<DrillUpgradeMenuController>().SetTutorialBGItem(false, DrillPartsType.Size);
 				} else if((tutoralIndex == 1 && (subTutoralIndex == 3 || subTutoralIndex == 7))) {
 					GameObject target = InGameManager._instance.unitMenu.GetComponent<UnitUpgradeMenuController>().gameObject.transform.Find("Layer/UnitSlotList/BaseScrollView/0").gameObject;
-					eventButton_UI = (GameObject)Instantiate(target, Vector3.zero, Quaternion.identity, tutoralButton.transform); 
+					eventButton_UI = Instantiate(target, Vector3.zero, Quaternion.identity, tutoralButton.transform); 
 					eventButton_UI.transform.position = target.transform.position;
 					// The cloned slot gets only the "next" handler and its inner buttons lose
 					// their colliders, so tapping it advances the tutorial without equipping or
@@ -295,7 +295,7 @@ public class TutorialController : MonoBehaviour {
 						
 				} else if(tutoralIndex == 2 && subTutoralIndex == 2) {
 					GameObject target = InGameManager._instance.sellStoneMenu.GetComponent<SellStonMenuController>().gameObject.transform.Find("ScrollGroup/ScrollView/0").gameObject;
-					eventButton_UI = (GameObject)Instantiate(target, Vector3.zero, Quaternion.identity, tutoralButton.transform); 
+					eventButton_UI = Instantiate(target, Vector3.zero, Quaternion.identity, tutoralButton.transform); 
 					eventButton_UI.transform.position = target.transform.position;
 					eventButton_UI.GetComponent<UIButton>().enabled = false;
 					eventButton_UI.GetComponent<BoxCollider>().enabled = false;
@@ -373,21 +373,21 @@ public class TutorialController : MonoBehaviour {
 				if(subTutoralIndex == 9) {
 					InGameManager._instance.drillMenu.GetComponent<DrillUpgradeMenuController>().SetTutorialBGItem(true, DrillPartsType.Screw);
 					GameObject target = InGameManager._instance.drillMenu.GetComponent<DrillUpgradeMenuController>().tabButtons[2];
-					eventButton_UI = (GameObject)Instantiate(target, Vector3.zero, Quaternion.identity, tutoralButton.transform); 
+					eventButton_UI = Instantiate(target, Vector3.zero, Quaternion.identity, tutoralButton.transform); 
 					eventButton_UI.transform.position = target.transform.position;
 					eventButton_UI.GetComponent<BoxCollider>().enabled = false;
 					eventButton_UI.name = eventButton_UI.name.Replace("(Clone)", string.Empty);
 				} else if(subTutoralIndex == 10) {
 					InGameManager._instance.drillMenu.GetComponent<DrillUpgradeMenuController>().SetTutorialBGItem(true, DrillPartsType.Base);
 					GameObject target = InGameManager._instance.drillMenu.GetComponent<DrillUpgradeMenuController>().tabButtons[0];
-					eventButton_UI = (GameObject)Instantiate(target, Vector3.zero, Quaternion.identity, tutoralButton.transform); 
+					eventButton_UI = Instantiate(target, Vector3.zero, Quaternion.identity, tutoralButton.transform); 
 					eventButton_UI.transform.position = target.transform.position;
 					eventButton_UI.GetComponent<BoxCollider>().enabled = false;
 					eventButton_UI.name = eventButton_UI.name.Replace("(Clone)", string.Empty);
 				} else if(subTutoralIndex == 11) {
 					InGameManager._instance.drillMenu.GetComponent<DrillUpgradeMenuController>().SetTutorialBGItem(true, DrillPartsType.Amp);
 					GameObject target = InGameManager._instance.drillMenu.GetComponent<DrillUpgradeMenuController>().tabButtons[1];
-					eventButton_UI = (GameObject)Instantiate(target, Vector3.zero, Quaternion.identity, tutoralButton.transform); 
+					eventButton_UI = Instantiate(target, Vector3.zero, Quaternion.identity, tutoralButton.transform); 
 					eventButton_UI.transform.position = target.transform.position;
 					eventButton_UI.GetComponent<BoxCollider>().enabled = false;
 					eventButton_UI.name = eventButton_UI.name.Replace("(Clone)", string.Empty);
@@ -398,7 +398,7 @@ public class TutorialController : MonoBehaviour {
 
 	public void SetEventButton(GameObject button)
 	{
-		eventButton = (GameObject)Instantiate(button, Vector3.zero, Quaternion.identity, tutoralButton.transform);
+		eventButton = Instantiate(button, Vector3.zero, Quaternion.identity, tutoralButton.transform);
 		eventButton.transform.position = button.transform.position;
 
 		// Bottom-bar buttons (slots 1, 4, 9) show their own "TutorialLine" child instead of

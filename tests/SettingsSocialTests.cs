@@ -313,7 +313,7 @@ public class SettingsSocialTests : GameTest
         for (int n = 0; n < 4; n++)
         {
             SettingsSocialListener listener = new GameObject("Listener").AddComponent<SettingsSocialListener>();
-            MoreGameContainer container = (UnityEngine.Object.Instantiate(prefab) as GameObject).GetComponent<MoreGameContainer>();
+            MoreGameContainer container = UnityEngine.Object.Instantiate(prefab).GetComponent<MoreGameContainer>();
             container.SetMoreGame(listener.gameObject, "OnMoreGameClosed");
 
             List<int> chosen = MoreGameItems(container)
