@@ -183,8 +183,6 @@ public class EventManager : MonoBehaviour {
             return;
         }
 
-        ChestData newData = new ChestData();
-
         if (Random.Range(0.0f, 1.0f) < GameDataBase.GetInstance().autoOpenChestBoxDiaPer)
         {
             InGameManager._instance.AutoOpenChestBox(MissionRewardType._Dia, 1);
@@ -580,10 +578,9 @@ public class EventManager : MonoBehaviour {
 
                     if (currentEventData.eventType == GameEventType.StoneCost_UP || currentEventData.eventType == GameEventType.StoneCost_DOWN)
                     {
-			float[] totalMiningCountPerSec = InGameManager._instance.totalMiningCountPerSec;
 			// A single-stone price event is accepted only for a stone the player currently mines
 			// at more than 0.5 per second. Others are redrawn.
-			if (totalMiningCountPerSec[(int)currentEventData.data_0] > 0.5)
+			if (InGameManager._instance.totalMiningCountPerSec[currentEventData.data_0] > 0.5)
                         {
                             break;
                         }

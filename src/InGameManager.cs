@@ -337,8 +337,7 @@ public class InGameManager : MonoBehaviour
             if (eventManager.currentEventData != null && eventManager.currentEventData.eventType == GameEventType.Mining_STOP)
                 return 0f;
 
-            float power = screwPower + screwPower * totalAmp;
-            return power;
+            return screwPower + screwPower * totalAmp;
         }
     }
 
@@ -356,11 +355,10 @@ public class InGameManager : MonoBehaviour
 
             // Amp adds the base value, the boost while it is active, the event bonus, and
             // helpItemDatabase[1] while the shop drill item lasts.
-            float amp = baseAmpValue
+            return baseAmpValue
                 + (isBoostTime ? boostAddAmpValue : 0f)
                 + eventManager.GetMinningAddPerb()
                 + (Common.mainUserInfo.shopDrillUPRemainTime > 0f ? GameDataBase.GetInstance().helpItemDatabase[1].value : 0f);
-            return amp;
         }
     }
 
@@ -373,8 +371,7 @@ public class InGameManager : MonoBehaviour
         {
             // Mission power leaves out the boost, event and shop bonuses, so missions measure only
             // the equipped parts.
-            float power = screwPower + screwPower * baseAmpValue;
-            return power;
+            return screwPower + screwPower * baseAmpValue;
         }
     }
 
