@@ -189,7 +189,7 @@ public class InGameManager : MonoBehaviour
     /// <summary>
     /// 맥스 저장소 용량
     /// </summary>
-    public ulong maxStorageCount = 18446744073709551615;
+    public ulong maxStorageCount = ulong.MaxValue;
     /// <summary>
     /// 전체 광물량 리스트
     /// </summary>
@@ -1835,9 +1835,9 @@ public class InGameManager : MonoBehaviour
 
         // Floors 10 and 15 set the chest and stone-mount tutorial flags and refresh every ground
         // object so those features appear.
-        if(Common.mainUserInfo.currentFloor == MaxRenderFloorCount || Common.mainUserInfo.currentFloor == 15)
+        if(Common.mainUserInfo.currentFloor == 10 || Common.mainUserInfo.currentFloor == 15)
         {
-            if (Common.mainUserInfo.currentFloor == MaxRenderFloorCount)
+            if (Common.mainUserInfo.currentFloor == 10)
             {
                 Common.isStartTutorialCreateChest = true;
             }

@@ -324,7 +324,7 @@ public class MissionManager : MonoBehaviour
 		if (InGameManager._instance.missionCompleteAlarm_UI != null)
 		{
 			// 미션별 체크
-			for (int i = 0; i < 11; i++)
+			for (int i = 0; i < (int)MissionType.Size; i++)
 			{
 				for(int j = 0; j < Common.mainUserInfo.missionData[i].Length; ++j)
 				{

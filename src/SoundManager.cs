@@ -364,7 +364,7 @@ public class SoundManager : MonoBehaviour
 
         AudioClip audioClip = null;
 
-        string resourcePath = "Sound/SFX";
+        string resourcePath = ResourcePath.SFXDataPath;
             // Looks for a wav first, then falls back to mp3 at the same path. The result is cached
             // in sfxs until ReleaseSFXResource runs.
             audioClip = Common.ResourceLoad(resourcePath + "/" + sfxName, FileType.wav) as AudioClip;
