@@ -119,13 +119,13 @@ public class DrillController : MonoBehaviour {
 
     }
 
-    public void SetBoostEffect(bool isFlag)
+    public void SetBoostEffect(bool isBoost)
     {
-        boostEffect.SetActive(isFlag);
+        boostEffect.SetActive(isBoost);
 		
 		// Boost shortens the spin periods from 15 s to 1 s for the amp and from 2 s to 0.5 s for
 		// the screw.
-		this.ampPartsPos.GetComponent<TweenRotation>().duration = isFlag ? 1.0f : 15.0f;
-		this.screwPartsPos.GetComponent<TweenRotation>().duration = isFlag ? 0.5f : 2.0f;
+		this.ampPartsPos.GetComponent<TweenRotation>().duration = isBoost ? 1.0f : 15.0f;
+		this.screwPartsPos.GetComponent<TweenRotation>().duration = isBoost ? 0.5f : 2.0f;
     }
 }

@@ -68,7 +68,7 @@ public class DrillUpgradeMenuController : MonoBehaviour {
 		}
 		drillListItems.Clear();
 
-		GameObject objectTemp = Common.ResourceLoad("Prefabs/UI/DrillUpgradeListItem", FileType.prefab, true) as GameObject;
+		GameObject listItemPrefab = Common.ResourceLoad("Prefabs/UI/DrillUpgradeListItem", FileType.prefab, true) as GameObject;
 
 		List<DrillRootData> datas = GameDataBase.GetInstance().drillDatabases[type];
 
@@ -108,7 +108,7 @@ public class DrillUpgradeMenuController : MonoBehaviour {
 			}
 
 
-			GameObject item = Instantiate(objectTemp) as GameObject;
+			GameObject item = Instantiate(listItemPrefab);
 			// The item is named by its index so the tutorial can reach the first row by the path
 			// ".../ScrollView/0/OnUpgradeButton".
 			item.name = i.ToString();

@@ -260,15 +260,15 @@ public class EventManager : MonoBehaviour {
     {
         // The indexer throws KeyNotFoundException if the floor has no chest, so callers must only
         // open a floor that GetChestData returned a chest for.
-        ChestData newData = currentChestDatas[floorIndex];
+        ChestData chestData = currentChestDatas[floorIndex];
 
-        if (newData.rewardType == (int)MissionRewardType._Dia)
+        if (chestData.rewardType == (int)MissionRewardType._Dia)
         {
-            Common.mainUserInfo.PlusDia(newData.rewardValue, "OpenBox_Dia");
+            Common.mainUserInfo.PlusDia(chestData.rewardValue, "OpenBox_Dia");
         }
         else
         {
-            Common.mainUserInfo.PlusCoin(newData.rewardValue, "OpenBox_Coin");
+            Common.mainUserInfo.PlusCoin(chestData.rewardValue, "OpenBox_Coin");
         }
 
         SoundManager.Instance.PlaySFX("std_treasurebox_open");
@@ -569,9 +569,9 @@ public class EventManager : MonoBehaviour {
                     currentEventData = GameDataBase.GetInstance().eventDatabase[index];
 
                     // 효과적인 이벤트가 나오도록 층수에에다 나쁜 이벤트일 경우 상당히 밸런스를 맞춤..
-                    bool isZeroFloor = Random.Range(0.5f, 1.5f) * 100f < Common.mainUserInfo.currentFloor;
+                    bool isDeepFloor = Random.Range(0.5f, 1.5f) * 100f < Common.mainUserInfo.currentFloor;
 
-                    if (IsKindNewType() == EventKindType.Bad && !isZeroFloor)
+                    if (IsKindNewType() == EventKindType.Bad && !isDeepFloor)
                     {
                         continue;
                     }

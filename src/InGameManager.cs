@@ -320,7 +320,7 @@ public class InGameManager : MonoBehaviour
 
     GameObject touchedUnit;
     bool isFirstDrillTouch = false;
-    Vector3 isFirstTouchPos = Vector3.zero;
+    Vector3 firstTouchPos = Vector3.zero;
 
     bool isDiggingEvent = false;
     bool isMinningEvent = false;
@@ -955,12 +955,12 @@ public class InGameManager : MonoBehaviour
                 if (null != hit.collider && LayerMask.NameToLayer("Drill") == hit.collider.gameObject.layer)
                 {
                     isFirstDrillTouch = true;
-                    isFirstTouchPos = Input.mousePosition;
+                    firstTouchPos = Input.mousePosition;
                 }
                 else if (null != hit.collider && LayerMask.NameToLayer("Unit") == hit.collider.gameObject.layer)
                 {
                     touchedUnit = hit.collider.gameObject;
-                    isFirstTouchPos = Input.mousePosition;
+                    firstTouchPos = Input.mousePosition;
                 }
             }
         }
@@ -983,11 +983,11 @@ public class InGameManager : MonoBehaviour
             {
                 // A tap on the drill or a unit counts only if the press started on it and the
                 // pointer moved less than 10 pixels. Larger moves are camera drags.
-                if (isFirstDrillTouch == true && null != hit.collider && LayerMask.NameToLayer("Drill") == hit.collider.gameObject.layer && Vector3.Distance(isFirstTouchPos, Input.mousePosition) < 10)
+                if (isFirstDrillTouch == true && null != hit.collider && LayerMask.NameToLayer("Drill") == hit.collider.gameObject.layer && Vector3.Distance(firstTouchPos, Input.mousePosition) < 10)
                 {
                     OnOpenDrillMenu();
                 }
-                else if (touchedUnit == hit.collider.gameObject && null != hit.collider && LayerMask.NameToLayer("Unit") == hit.collider.gameObject.layer && Vector3.Distance(isFirstTouchPos, Input.mousePosition) < 10)
+                else if (touchedUnit == hit.collider.gameObject && null != hit.collider && LayerMask.NameToLayer("Unit") == hit.collider.gameObject.layer && Vector3.Distance(firstTouchPos, Input.mousePosition) < 10)
                 {
                     OnOpenUnitMenu();
                 }
@@ -1008,7 +1008,7 @@ public class InGameManager : MonoBehaviour
                     hit.collider.gameObject.GetComponent<StoneMountController>().OnJackingStoneMount(hit.point);
                 }
 
-                isFirstTouchPos = Vector3.zero;
+                firstTouchPos = Vector3.zero;
             }
 
             // Camera input is always turned back on at release, whatever was hit.
@@ -2088,7 +2088,7 @@ public class InGameManager : MonoBehaviour
     /// </summary>
     public void OnResetUnits()
     {
-        List<UnitData> unitIndex = new List<UnitData>();
+        List<UnitData> units = new List<UnitData>();
         // Five unit slots are read. Slots holding −1 or −10 are skipped.
         for (int i = 0; i < 5; i++)
         {
@@ -2097,7 +2097,7 @@ public class InGameManager : MonoBehaviour
                 continue;
 
             UnitData data = GameDataBase.GetInstance().unitDatabase[index];
-            unitIndex.Add(data);
+            units.Add(data);
         }
 
         // 초기화
@@ -2107,7 +2107,7 @@ public class InGameManager : MonoBehaviour
         }
 
         // 값 계산
-        for (int i = 0; i < unitIndex.Count; i++)
+        for (int i = 0; i < units.Count; i++)
         {
             for (int stoneIndex = 0; stoneIndex < Common.MaxStoneCount; stoneIndex++)
             {
@@ -2115,8 +2115,8 @@ public class InGameManager : MonoBehaviour
                 // bonus 0.5 gives 3. The bonus includes helpItemDatabase[0] while the shop digging
                 // item lasts.
                 float dig = eventManager.GetDiggingAddPerb() + (Common.mainUserInfo.shopDiggingUPRemainTime > 0f ? GameDataBase.GetInstance().helpItemDatabase[0].value : 0f);
-                float dos = unitIndex[i].miningDatas[stoneIndex] + (unitIndex[i].miningDatas[stoneIndex] * dig);
-                totalMiningCountPerSec[stoneIndex] += dos;
+                float miningRate = units[i].miningDatas[stoneIndex] + (units[i].miningDatas[stoneIndex] * dig);
+                totalMiningCountPerSec[stoneIndex] += miningRate;
 
                 // lastMiningStoneCount ends as the highest stone index with a positive rate. With
                 // no units it keeps its old value.

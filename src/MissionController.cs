@@ -58,13 +58,13 @@ public class MissionController : MonoBehaviour
     {
         // When this returns true, the daily index has moved on and dailyMissionData has to be
         // looked up again.
-        bool isMissionSuccess = MissionManager.Instance.CheckDailyMissionUpdateTime();
+        bool isDailyMissionUpdated = MissionManager.Instance.CheckDailyMissionUpdateTime();
 
         //일일미션 데이터가 있을 경우 UI 업데이트
         if (dailyMissionItem != null)
         {         
             //새로 갱신됐을때
-            if (isMissionSuccess)
+            if (isDailyMissionUpdated)
             {
                 //오늘의 미션 가져오기
                 dailyMissionData = GameDataBase.GetInstance().dailyMissionDatabase[Common.mainUserInfo.dailyMissionIndex];
@@ -85,14 +85,14 @@ public class MissionController : MonoBehaviour
             {
                 // Built only when no item exists yet; afterwards the same instance is reused and
                 // only SetItem is called again.
-                DailyMissionItem tempMissionListItem = ((GameObject)GameObject.Instantiate(Common.ResourceLoad("Prefabs/UI/DailyMissionItem", FileType.prefab), Vector3.zero, Quaternion.identity, dailyMissionItemPanel.transform)).GetComponent<DailyMissionItem>();
+                DailyMissionItem tempDailyMissionItem = ((GameObject)GameObject.Instantiate(Common.ResourceLoad("Prefabs/UI/DailyMissionItem", FileType.prefab), Vector3.zero, Quaternion.identity, dailyMissionItemPanel.transform)).GetComponent<DailyMissionItem>();
                 // Scale and position are reset after parenting so the item sits at the origin of
                 // dailyMissionItemPanel at unit scale.
-                tempMissionListItem.gameObject.transform.localScale = new Vector3(1, 1, 1);
-                tempMissionListItem.gameObject.transform.localPosition = Vector3.zero;
+                tempDailyMissionItem.gameObject.transform.localScale = new Vector3(1, 1, 1);
+                tempDailyMissionItem.gameObject.transform.localPosition = Vector3.zero;
 
-                tempMissionListItem.SetItem(dailyMissionData);
-                dailyMissionItem = tempMissionListItem;
+                tempDailyMissionItem.SetItem(dailyMissionData);
+                dailyMissionItem = tempDailyMissionItem;
             }            
         }
     }

@@ -31,12 +31,12 @@ public class TotalDataDialogController : MonoBehaviour {
 		{
 			// One row per stone type, named by its index, with the icon sprite "Stone_" plus that
 			// index.
-			GameObject obj = Instantiate (Common.ResourceLoad ("Prefabs/UI/InfoStoneCount", FileType.prefab, true), Vector3.zero, Quaternion.identity, grid.gameObject.transform) as GameObject;
-			obj.transform.localPosition = Vector3.zero;
-			obj.transform.localScale = new Vector3(1f,1f,1f);
-			obj.name = i.ToString();
-			obj.transform.Find("Icon").GetComponent<UISprite>().spriteName = "Stone_" + i;			
-			stoneUIList.Add (obj);
+			GameObject stoneUI = Instantiate (Common.ResourceLoad ("Prefabs/UI/InfoStoneCount", FileType.prefab, true), Vector3.zero, Quaternion.identity, grid.gameObject.transform) as GameObject;
+			stoneUI.transform.localPosition = Vector3.zero;
+			stoneUI.transform.localScale = new Vector3(1f,1f,1f);
+			stoneUI.name = i.ToString();
+			stoneUI.transform.Find("Icon").GetComponent<UISprite>().spriteName = "Stone_" + i;			
+			stoneUIList.Add (stoneUI);
 		}
 		// Makes the grid lay out the rows it just created right away.
 		transform.Find("AbilityGroup").gameObject.GetComponent<UIGrid>().repositionNow = true;

@@ -175,8 +175,8 @@ public class UnitUpgradeMenuController : MonoBehaviour
 				// place.
 				for (int i = 0; i < unitLists.Count; i++)
 				{
-					UnitData refTmpBeSelectedUnitData = unitLists[i].GetComponent<UnitUpgradeListItemController>().unitData;
-					if (refTmpBeSelectedUnitData.index == Common.mainUserInfo.unitIndexInSlots[selectedButtonIndex])
+					UnitData itemUnitData = unitLists[i].GetComponent<UnitUpgradeListItemController>().unitData;
+					if (itemUnitData.index == Common.mainUserInfo.unitIndexInSlots[selectedButtonIndex])
 					{
 						unitLists[i].GetComponent<UnitUpgradeListItemController>().OnRequestUnEquipUnit();
 					}
@@ -237,10 +237,10 @@ public class UnitUpgradeMenuController : MonoBehaviour
 
 		// 이벤트
 		float eventAddPerb = InGameManager._instance.eventManager.GetUpgradeUnitAddPerb();
-		ulong overLevelCost = unitData.upgradeCost;
+		ulong baseCost = unitData.upgradeCost;
 		// Event bonus is added as a fraction of the base cost and truncated; for example a base of
 		// 1000 with a 0.2 bonus gives 1000 + 200 = 1200.
-		ulong upgradeCost = overLevelCost + (ulong)(long)(overLevelCost * eventAddPerb);
+		ulong upgradeCost = baseCost + (ulong)(long)(baseCost * eventAddPerb);
 
 		unitInfoDialog.transform.Find( "ButtonAnchor/Grid/OnUpgradeButton/CoinLabel" ).GetComponent<UILabel>().color =
 			InGameManager._instance.eventManager.SetEventMark( null, GameEventType.UPGRADE_UNIT_PERB );
