@@ -504,7 +504,7 @@ public class EventManager : MonoBehaviour {
         InGameManager._instance.openFloorEffect.SetActive(false);
         // Floors are laid out 5.5 units apart going down, so floor 10 puts the effect at y = -55.
         // Toggling the object off and on restarts the effect.
-        InGameManager._instance.openFloorEffect.transform.localPosition = new Vector3(0.0f, -5.5f * Common.mainUserInfo.currentFloor, 0.0f);
+        InGameManager._instance.openFloorEffect.transform.localPosition = new Vector3(0.0f, -InGameManager.FloorHeight * Common.mainUserInfo.currentFloor, 0.0f);
         InGameManager._instance.openFloorEffect.SetActive(true);
     }
 
@@ -529,7 +529,7 @@ public class EventManager : MonoBehaviour {
         }
 
         InGameManager._instance.openFloorEffect.SetActive(false);
-        InGameManager._instance.openFloorEffect.transform.localPosition = new Vector3(0.0f, -5.5f * Common.mainUserInfo.currentFloor, 0.0f);
+        InGameManager._instance.openFloorEffect.transform.localPosition = new Vector3(0.0f, -InGameManager.FloorHeight * Common.mainUserInfo.currentFloor, 0.0f);
         InGameManager._instance.openFloorEffect.SetActive(true);
     }
 

@@ -1584,7 +1584,7 @@ public class InGameManager : MonoBehaviour
         for (int i = 0; i < MaxRenderFloorCount; i++)
         {
             CaveGroundController contoller = floorGroundConts[i];
-            int currentResetIndex = currnetFloor - 5 + i;
+            int currentResetIndex = currnetFloor - RenderFloorFirstView + i;
 
             if (currentResetIndex < 0 || currentResetIndex >= Common.mainUserInfo.currentFloor)
             {
@@ -1651,7 +1651,7 @@ public class InGameManager : MonoBehaviour
         if (lastUpdateFloor < currentFloor)
         {
             // Near the top, the window is pinned to floors 0–9 instead of scrolling.
-            if(currentFloor < 5)
+            if(currentFloor < RenderFloorFirstView)
             {
                 for (int i = 0; i < MaxRenderFloorCount; i++)
                 {
@@ -1677,7 +1677,7 @@ public class InGameManager : MonoBehaviour
             {
                 for(int i = 0; i < MaxRenderFloorCount; i++)
                 {
-                    floorQueue[i].ResetFloor(((currentFloor + 1) - 5) + i);
+                    floorQueue[i].ResetFloor(((currentFloor + 1) - RenderFloorFirstView) + i);
                 }
             }
 
@@ -1697,13 +1697,13 @@ public class InGameManager : MonoBehaviour
             CaveGroundController contoller = floorQueue[9];
             floorQueue.RemoveAt(9);
             floorQueue.Insert(0, contoller);
-            contoller.ResetFloor((currentFloor + 1) - 5);
+            contoller.ResetFloor((currentFloor + 1) - RenderFloorFirstView);
 
             if (lastUpdateFloor - currentFloor > 1)
             {
                 for (int i = 0; i < MaxRenderFloorCount; i++)
                 {
-                    floorQueue[i].ResetFloor(((currentFloor + 1) - 5) + i);
+                    floorQueue[i].ResetFloor(((currentFloor + 1) - RenderFloorFirstView) + i);
                 }
             }
 
@@ -1887,7 +1887,7 @@ public class InGameManager : MonoBehaviour
         
         for (int i = 0; i < MaxRenderFloorCount; i++)
         {
-            floorQueue[i].ResetFloor(Common.mainUserInfo.currentFloor - 5 + i);
+            floorQueue[i].ResetFloor(Common.mainUserInfo.currentFloor - RenderFloorFirstView + i);
         }
     }
 
